@@ -1,0 +1,9 @@
+using System;
+
+namespace ralsaRa.Model
+{
+    public interface IFeriado
+    {
+        bool eFeriado(DateTime data);
+    }
+}

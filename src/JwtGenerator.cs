@@ -1,0 +1,92 @@
+using Microsoft.IdentityModel.Tokens;
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Text;
+
+namespace ralsaRa.Model
+{
+    public class JwtGenerator
+    {
+        // Chave secreta para assinatura do token
+        private static readonly string SecretKey = GenerateSecretKey();
+
+        /// <summary>
+        /// Gera o token JWT com as claims padronizadas: idUsuario, jti e iat
+        /// </summary>
+        public static string GenerateJwtToken(int idUsuario)
+        {
+            // Definir como a assinatura ser谩 feita (HS256)
+            var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(SecretKey));
+            var creds = new SigningCredentials(key, SecurityAlgorithms.HmacSha256);
+
+            // Definir as claims padronizadas com prefixo
+            var claims = new[]
+            {
+                new Claim("idUsuario", idUsuario.ToString()),                                      // ID do usu谩rio
+                new Claim("jti", Guid.NewGuid().ToString()),                                        // Identificador 煤nico do token
+                new Claim("iat", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), ClaimValueTypes.Integer64) // Timestamp de emiss茫o
+            };
+
+            // Criar o token
+            var token = new JwtSecurityToken(
+                issuer: null,              // N茫o define issuer
+                audience: null,            // N茫o define audience
+                claims: claims,            // Claims com prefixo (nunca 'sub')
+                expires: DateTime.UtcNow.AddHours(1),  // Expira茫o em 1 hora
+                signingCredentials: creds  // Assinatura com HS256
+            );
+
+            // Retornar o token serializado
+            return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        /// <summary>
+        /// Valida a assinatura e integridade do token JWT
+        /// </summary>
+        public static bool ValidateJwtToken(string token)
+        {
+            try
+            {
+                // Recriar a chave usando os mesmos bytes da gera莽茫o
+                var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(SecretKey));
+                var tokenHandler = new JwtSecurityTokenHandler();
+
+                // Definir par芒metros de valida莽茫o CORRETAMENTE
+                var validationParameters = new TokenValidationParameters
+                {
+                    ValidateIssuer = false,           // N茫o valida issuer (nossos tokens n茫o t锚m)
+                    ValidateAudience = false,         // N茫o valida audience (nossos tokens n茫o t锚m)
+                    IssuerSigningKey = key,           // Chave para verificar a assinatura
+                    RequireSignedTokens = true,       // Exige que token seja assinado
+                    ValidateLifetime = true           // Valida expira莽茫o do token
+                };
+
+                // Validar o token (fun莽茫o espera: token, validationParameters, out validatedToken)
+                tokenHandler.ValidateToken(token, validationParameters, out var validatedToken);
+
+                return true;  // Token 茅 v谩lido e assinado
+            }
+            catch (Exception)
+            {
+                return false;  // Token inv谩lido, expirado ou com assinatura errada
+            }
+        }
+
+        /// <summary>
+        /// Gera uma chave secreta para assinatura do token
+        /// </summary>
+        private static string GenerateSecretKey()
+        {
+            var keyBytes = new byte[32]; // 256 bits
+
+            // Gerar bytes aleat贸rios para a chave
+            using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(keyBytes);
+            }
+
+            return Convert.ToBase64String(keyBytes);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ralsaRa.Model
+{
+    #region EnumHondling
+    //timeout parametrizado de consultas no banco
+    public enum TimeoutSQL
+    {
+        t7 = 420
+    }
+
+    #endregion
+}
