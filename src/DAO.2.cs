@@ -7,11 +7,9 @@ using System.Linq;
 using System.ServiceModel.Web;
 using System.Text;
 using System.Web;
-using System.Web.Helpers;
 using System.Web.Services;
 using Dapper;
 using ralsaRa;
-using ralsaRa.WSMax;
 
 namespace ralsaRa.Model
 {
@@ -425,7 +423,7 @@ namespace ralsaRa.Model
             BdConn.conn.Open();
             try
             {    
-                String NumberDoc = new ralsaRa.WSMax.funcoes().GetNumberOfString(doc);
+                String NumberDoc = new funcoes().GetNumberOfString(doc);
 
                 SqlCommand myCommand = new SqlCommand(@" SELECT p.pasta FROM TbProcessos p 
                                                         INNER JOIN tbpartesprocessos pp ON p.idproc = pp.idproc

@@ -12,7 +12,7 @@ using System.ServiceModel;
 
 namespace ralsaRa.Model
 {
-    public class DAO
+    public partial class DAO
     {
         private string AccessKeyID = "";
         private String SecretAccessKey = "";

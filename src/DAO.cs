@@ -5,9 +5,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using Dapper;
-using Res;
 using System.Web.Caching;
-using ralsaRa.Cripto;
 
 namespace ralsaRa.Model
 {

@@ -1,0 +1,8 @@
+namespace ralsaRa.Model
+{
+    public class ResumoAndamento
+    {
+        public int CodResumo { get; set; }
+        public bool RequerComprovante { get; set; }
+    }
+}

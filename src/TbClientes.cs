@@ -1,0 +1,6 @@
+namespace ralsaRa.Model
+{
+    public class TbClientes
+    {
+    }
+}
