@@ -23,7 +23,7 @@ namespace ralsaRa.Model
         }
 
         // Conexão com MAX
-        protected string server = "sqlserver.example";
+        protected string server = Configuracao("SqlServer", "sqlserver.example");
         protected string database = "CLIENTE_PROD";
         protected string user = "<DB_USER>";
         protected string pass = "<DB_PASSWORD>";
@@ -31,6 +31,12 @@ namespace ralsaRa.Model
         protected string provider = "System.Data.SqlClient";
 
 
+
+        // Configuração do ambiente: variável de ambiente, appSettings do .config, ou o padrão
+        public static string Configuracao(string chave, string padrao)
+        {
+            return Environment.GetEnvironmentVariable(chave) ?? System.Configuration.ConfigurationManager.AppSettings[chave] ?? padrao;
+        }
 
         public BDConn()
         {
@@ -45,7 +51,7 @@ namespace ralsaRa.Model
 
                 if (OriginalUri != null && OriginalUri.OriginalString.Contains("localhost"))
                 {
-                    server = "sqlserver.example";
+                    server = Configuracao("SqlServer", "sqlserver.example");
                     database = "CLIENTE_DEV";
                 }
                 else if (OriginalUri != null && OriginalUri.OriginalString.ToLower().Contains("homolog"))
@@ -80,7 +86,7 @@ namespace ralsaRa.Model
                 Uri OriginalUri = OperationContext.Current?.RequestContext?.RequestMessage?.Headers?.To;
                 if (OriginalUri != null && OriginalUri.OriginalString.Contains("localhost"))
                 {
-                    server = "sqlserver.example";
+                    server = Configuracao("SqlServer", "sqlserver.example");
                     database = "CLIENTE_DEV";
                 }
                 else if (OriginalUri.OriginalString.ToLower().Contains("homolog"))

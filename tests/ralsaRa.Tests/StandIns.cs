@@ -1,0 +1,82 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Dapper;
+using Xunit;
+
+namespace ralsaRa.Tests
+{
+    // Starts the SQL Server stand-in on a free port with a fresh database and points BDConn at it.
+    public class BancoFixture : IDisposable
+    {
+        public static readonly string Raiz = AcharRaiz();
+        public readonly string Servidor;
+        private readonly Process processo;
+
+        public BancoFixture()
+        {
+            int porta = PortaLivre();
+            string arquivo = Path.Combine(Path.GetTempPath(), "ralsaRa-" + Guid.NewGuid().ToString("N") + ".db");
+            processo = Iniciar("stubs/sqlserver/tdsserver.py --port " + porta + " --db " + arquivo, porta);
+            Servidor = "127.0.0.1," + porta;
+            Environment.SetEnvironmentVariable("SqlServer", Servidor);
+        }
+
+        public SqlConnection Conexao()
+        {
+            return new SqlConnection("Data Source=" + Servidor + ";Initial Catalog=t;User ID=u;Password=p");
+        }
+
+        public int Inserir(string sql, object param = null)
+        {
+            using (var con = Conexao())
+                return con.ExecuteScalar<int>(sql + " SELECT CAST(SCOPE_IDENTITY() AS INT)", param);
+        }
+
+        public T Valor<T>(string sql, object param = null)
+        {
+            using (var con = Conexao())
+                return con.ExecuteScalar<T>(sql, param);
+        }
+
+        public static Process Iniciar(string argumentos, int porta)
+        {
+            var p = Process.Start(new ProcessStartInfo("python3", argumentos) { WorkingDirectory = Raiz, UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (var c = new TcpClient("127.0.0.1", porta)) return p; }
+                catch (SocketException) { Thread.Sleep(100); }
+            }
+            throw new InvalidOperationException("stand-in did not start: " + argumentos);
+        }
+
+        public static int PortaLivre()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int porta = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return porta;
+        }
+
+        private static string AcharRaiz()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql")))
+                dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        public void Dispose()
+        {
+            if (!processo.HasExited) processo.Kill();
+        }
+    }
+
+    [CollectionDefinition("banco")]
+    public class BancoCollection : ICollectionFixture<BancoFixture> { }
+}
