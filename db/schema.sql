@@ -165,7 +165,7 @@ CREATE TABLE TbAnexosSolicitaContratos (
 -- used by: DAO.cs AtualizaArquivo, GetDadosGeracaoAutomatica; DAO.6.cs mudarEnviarPortalParaSim; DAO.8.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia,
 --    Get_NRDOCS_ByIdIdDiligencia
 CREATE TABLE TbArquivosProcesso (
-    Id                           int,
+    Id                           int IDENTITY(1,1) PRIMARY KEY,
     IdProc                       int,
     Pasta                        int,
     IdConduta                    int,

@@ -282,6 +282,9 @@ namespace ralsaRa.Model
 
             try
             {
+                DadosS3 dados = GetDadosS3();
+                AccessKeyID = dados.AccessKeyID;
+                SecretAccessKey = dados.SecretAccessKey;
                 AmazonS3Client objS3Client = new AmazonS3Client(new BasicAWSCredentials(AccessKeyID, SecretAccessKey), RegionEndpoint.USEast1);
 
                 GetPreSignedUrlRequest request = new GetPreSignedUrlRequest

@@ -15,7 +15,8 @@ namespace ralsaRa.Tests
     {
         public static readonly string Raiz = AcharRaiz();
         public readonly string Servidor;
-        private readonly Process processo;
+        public readonly string PastaS3 = Path.Combine(Path.GetTempPath(), "ralsaRa-s3-" + Guid.NewGuid().ToString("N"));
+        private readonly Process processo, s3;
 
         public BancoFixture()
         {
@@ -24,6 +25,11 @@ namespace ralsaRa.Tests
             processo = Iniciar("stubs/sqlserver/tdsserver.py --port " + porta + " --db " + arquivo, porta);
             Servidor = "127.0.0.1," + porta;
             Environment.SetEnvironmentVariable("SqlServer", Servidor);
+            int portaS3 = PortaLivre();
+            s3 = Iniciar("stubs/s3/s3server.py --port " + portaS3 + " --dir " + PastaS3, portaS3);
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", "http://127.0.0.1:" + portaS3);
+            foreach (var p in new[] { "AccessKeyID:AKIATESTE", "SecretAccessKey:segredo-teste", "Region:USEast1" })
+                Inserir("INSERT INTO tbParametro (DescParametro, ValorParametro) VALUES (@d, @v)", new { d = p.Split(':')[0], v = p.Split(':')[1] });
         }
 
         public SqlConnection Conexao()
@@ -74,6 +80,7 @@ namespace ralsaRa.Tests
         public void Dispose()
         {
             if (!processo.HasExited) processo.Kill();
+            if (!s3.HasExited) s3.Kill();
         }
     }
 

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Text;
+using System.Web;
+using ralsaRa.Model;
+using Xunit;
+
+namespace ralsaRa.Tests
+{
+    [Collection("banco")]
+    public class ArquivosS3Tests
+    {
+        private readonly BancoFixture banco;
+
+        public ArquivosS3Tests(BancoFixture banco)
+        {
+            this.banco = banco;
+        }
+
+        private class ArquivoPostado : HttpPostedFileBase
+        {
+            private readonly Stream dados;
+            public ArquivoPostado(byte[] bytes) { dados = new MemoryStream(bytes); }
+            public override Stream InputStream => dados;
+            public override string ContentType => "application/pdf";
+        }
+
+        private static byte[] Baixar(string url)
+        {
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => true;
+            using (var web = new WebClient())
+                return web.DownloadData(url);
+        }
+
+        [Fact]
+        public void UploadDownloadLinkEDelete_DoArquivoLocal()
+        {
+            byte[] conteudo = new byte[70000];
+            new Random(5).NextBytes(conteudo);
+            string caminho = Path.GetTempFileName();
+            File.WriteAllBytes(caminho, conteudo);
+            int idProc = banco.Inserir("INSERT INTO TbProcessos (Pasta, NumProcesso) VALUES (4410, '0001234-55.2024.8.26.0100')");
+
+            var s3 = new AmazonS3();
+            Assert.True(s3.UploadFileToPath(caminho, "4410/peticao.pdf", "max-docs", idProc));
+            Assert.Equal(conteudo, File.ReadAllBytes(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
+            Assert.Equal(conteudo, s3.DownloadFile("4410/peticao.pdf", "max-docs").Result);
+            Assert.Equal(Convert.ToBase64String(conteudo), s3.DownloadFileBase64("4410/peticao.pdf", "max-docs").Result);
+            using (var stream = s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"))
+                Assert.Equal(conteudo, AmazonS3.ConverteStreamToByteArray(stream));
+
+            FileUrl link = s3.GerarUrlPorTempo("4410/peticao.pdf", "max-docs");
+            Assert.StartsWith("https://127.0.0.1:", link.URL);
+            Assert.Equal(conteudo, Baixar(link.URL));
+            Assert.Equal(conteudo, Baixar(new DAO().GerarUrlPorTempoDeterminado("4410/peticao.pdf", "max-docs", 30).URL));
+
+            Assert.True(s3.DeleteFile("4410/peticao.pdf", "max-docs"));
+            Assert.False(File.Exists(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
+            Assert.Null(s3.DownloadFile("4410/peticao.pdf", "max-docs").Result);
+            Assert.Null(s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"));
+        }
+
+        [Fact]
+        public void UploadPeloNomeDoArquivoEPostado()
+        {
+            string caminho = Path.Combine(Path.GetTempPath(), "guia-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(caminho, "guia de custas");
+            var s3 = new AmazonS3();
+            Assert.True(s3.UploadFileToPath(caminho, "max-docs", "0001234-55.2024.8.26.0100"));
+            Assert.Equal("guia de custas", Encoding.UTF8.GetString(s3.DownloadFile(Path.GetFileName(caminho), "max-docs").Result));
+
+            byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 postado");
+            Assert.True(s3.UploadFile(new ArquivoPostado(pdf), "postados/a.pdf", "max-docs"));
+            Assert.Equal(pdf, s3.DownloadFile("postados/a.pdf", "max-docs").Result);
+        }
+
+        // The WCF host's part: the operation context of a request to the given address.
+        private class Canal : RealProxy
+        {
+            public Canal() : base(typeof(IContextChannel)) { }
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+        }
+
+        private class Requisicao : RequestContext
+        {
+            private readonly Message mensagem;
+            public Requisicao(string para)
+            {
+                mensagem = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "acao");
+                mensagem.Headers.To = new Uri(para);
+            }
+            public override Message RequestMessage => mensagem;
+            public override void Abort() { }
+            public override IAsyncResult BeginReply(Message message, AsyncCallback callback, object state) => null;
+            public override IAsyncResult BeginReply(Message message, TimeSpan timeout, AsyncCallback callback, object state) => null;
+            public override void Close() { }
+            public override void Close(TimeSpan timeout) { }
+            public override void EndReply(IAsyncResult result) { }
+            public override void Reply(Message message) { }
+            public override void Reply(Message message, TimeSpan timeout) { }
+        }
+
+        [Fact]
+        public void LinksDaDiligencia_ApontamParaOPortalComONomeDoArquivo()
+        {
+            int idProc = banco.Inserir("INSERT INTO TbProcessos (Pasta) VALUES (4412)");
+            banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3, IdArquivosSistema, Ordem) VALUES (@idProc, 77, 'ata.pdf', 'max-docs', '4412/ata.pdf', 5, 2)", new { idProc });
+            banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3, Ordem) VALUES (@idProc, 77, 'rg.pdf', 'max-docs', '4412/rg.pdf', 1)", new { idProc });
+            var contexto = new OperationContext((IContextChannel)new Canal().GetTransparentProxy()) { RequestContext = new Requisicao("http://127.0.0.1/WebJur.svc") };
+            using (new OperationContextScope(contexto))
+            {
+                var links = new DAO().Get_LinkBy_IdIdDiligencia("4412", "77");
+                Assert.Equal(new[] {
+                    "https://prod.docportal.example/SuperTotal/Documento/DownloadDocumentos/?NomeArquivo=rg.pdf&IdArquivosSistema=0",
+                    "https://prod.docportal.example/SuperTotal/Documento/DownloadDocumentos/?NomeArquivo=ata.pdf&IdArquivosSistema=5" }, links);
+            }
+        }
+
+        [Fact]
+        public void ArquivosProcesso_InsereAtualizaLeERemove()
+        {
+            var arquivo = new ArquivosProcesso { IDProc = 31, Pasta = 4411, NomeArquivo = "laudo.pdf", NomeArquivoWeb = "laudo_web.pdf", BucketName = "max-docs", NomeArquivoBucketS3 = "4411/laudo.pdf", DtUpload = new DateTime(2024, 3, 4, 10, 0, 0), IdDiligencia = 8 };
+            int id = arquivo.InserirArquivo();
+            Assert.True(id > 0);
+            ArquivosProcesso lido = arquivo.GetDadosArquivosDowload(id);
+            Assert.Equal("4411/laudo.pdf", lido.NomeArquivoBucketS3);
+            Assert.Equal(new DateTime(2024, 3, 4, 10, 0, 0), lido.DtUpload);
+            Assert.Equal(8, lido.IdDiligencia);
+
+            lido.NomeArquivoWeb = "laudo_final.pdf";
+            lido.IdDiligencia = null;
+            Assert.True(lido.AtualizarArquivo());
+            ArquivosProcesso atualizado = arquivo.GetDadosArquivosDowload(id);
+            Assert.Equal("laudo_final.pdf", atualizado.NomeArquivoWeb);
+            Assert.Null(atualizado.IdDiligencia);
+
+            Assert.True(atualizado.RemoverArquivo());
+            Assert.Null(arquivo.GetDadosArquivosDowload(id));
+        }
+    }
+}
