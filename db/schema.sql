@@ -1047,7 +1047,6 @@ CREATE TABLE TbSistemasTJ (
 --    GetIdSolicitacaoByNumContrato, GetIdSolicitacaoByIdSolicitacao, RegistrarContrato
 CREATE TABLE TbSolicitacaoContrato (
     ID_Solicitacao        int IDENTITY(1,1) PRIMARY KEY, -- OUTPUT INSERTED.ID_Solicitacao in CadastrarSolicitacaoContratos / UpdateInstrumentoJuridicoByIdSolicitacao
-    ID                    int,                      -- CONFLICT: OUTPUT INSERTED.ID in InsertInstrumentoJuridico*(Repository.cs:501,585) though the identity is ID_Solicitacao
     ID_StatusSolicitacao  int,
     ID_OrigemSolicitacao  int,
     ID_EstruturaOrgan     int,
@@ -1230,7 +1229,7 @@ CREATE TABLE TbUnidadesDemandantes (
     Id                      int IDENTITY(1,1) PRIMARY KEY, -- OUTPUT INSERTED.ID in CadastrarUnidadeDemandante
     Descricao               nvarchar(255),
     SiglaCompleta           nvarchar(255),
-    EstruturaOrganizacional int,                      -- CONFLICT: written as an int id ({0}), read with (string) cast
+    EstruturaOrganizacional nvarchar(255),            -- written as an int id ({0}), read with (string) cast
     IdUsuario               int,
     CodSapUnidadeDemandante int,                      -- TRY_CAST(@x AS int); also compared to a string param
     Status                  bit                       -- written 1
@@ -1242,7 +1241,9 @@ CREATE TABLE TbUnidadesDemandantes (
 CREATE TABLE tbUsuarios (
     IdUsuario    int,
     Login        nvarchar(255),
-    NomeCompleto nvarchar(255)
+    NomeCompleto nvarchar(255),
+    PasswordHash varbinary(max),                    -- HMACSHA512 of the password (Criptografia.VerifyPasswordHash)
+    PasswordSalt varbinary(max)
 );
 
 -- tbValorCorresp

@@ -498,7 +498,7 @@ namespace ralsaRa.Model
                                     FORMULARIOPROPOSTA,
                                     NumContratoSAP,
                                     LINKINSTRUMENTO
-                                ) OUTPUT INSERTED.ID 
+                                ) OUTPUT INSERTED.ID_Solicitacao 
                                 VALUES(
                                   @FormularioProposta,
                                   @NContratoSAP,
@@ -581,14 +581,14 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand(@"insert into  TBSOLICITACAOCONTRATO(
                                     FORMULARIOPROPOSTA,
-                                    LINKINSTRUMENTO
-                                ) OUTPUT INSERTED.ID 
+                                    LINKINSTRUMENTO,
+                                	NumContratoSAP
+                                ) OUTPUT INSERTED.ID_Solicitacao 
                                 VALUES(
                                   @FormularioProposta,
-                                  @LinkInstrumento
-                                    )
-                                WHERE 
-                                	NumContratoSAP  = @NContratoSAP", BD.conn))
+                                  @LinkInstrumento,
+                                	@NContratoSAP
+                                    )", BD.conn))
                 {
                     cmd1.CommandTimeout = 420;
                     cmd1.Parameters.AddWithValue("@FormularioProposta", (object)instrumento.FormularioProposta ?? string.Empty);
