@@ -304,9 +304,9 @@ namespace ralsaRa.Model
         {
             string senhaEmail = "YOUR_SMTP_PASSWORD";
             string emailMax = "noreply@mailer.example";
-            string smtpHost = "smtp.office365.com";
-            int port = 587;
-            bool enableSsl = true;
+            string smtpHost = BDConn.Configuracao("SmtpHost", "smtp.office365.com");
+            int port = int.Parse(BDConn.Configuracao("SmtpPort", "587"));
+            bool enableSsl = bool.Parse(BDConn.Configuracao("SmtpEnableSsl", "true"));
 
             //Definindo remetente
             message.From = new MailAddress("noreply@mailer.example", "MAX");
