@@ -5,7 +5,7 @@ It answers PRELOGIN, LOGIN7 (any database, user and password), SQL batches, RPC 
 parameters, transaction requests and the reset flag, and runs every statement for real on one SQLite file
 (created from db/schema.sql when absent) through tsql.py's T-SQL rewrite. Python 3 standard library only.
 
-Usage: python3 stubs/sqlserver/tdsserver.py --port 14330 --db data/max.db [--schema db/schema.sql]
+Usage: python3 stubs/sqlserver/tdsserver.py --port 14330 --db data/max.db [--schema db/schema.sql] [--log FILE]
 """
 import argparse
 import datetime
@@ -30,6 +30,7 @@ FIXED_LEN = {0x1F: 0, 0x30: 1, 0x32: 1, 0x34: 2, 0x38: 4, 0x7F: 8, 0x3A: 4, 0x3B
 BYTELEN = {0x24, 0x26, 0x68, 0x6D, 0x6E, 0x6F, 0x6A, 0x6C, 0x28, 0x29, 0x2A, 0x2B}
 USHORTLEN = {0xA5, 0xA7, 0xAD, 0xAF, 0xE7, 0xEF}
 LONGLEN = {0x23, 0x63, 0x22}
+LOG = sys.stderr
 ISO_DT = re.compile(r'^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}(\.\d+)?$')
 
 
@@ -174,6 +175,7 @@ def run_batch(db, sql, params, rpc):
     try:
         results = db.execute(sql, params)
     except tsql.SqlError as e:
+        print(f'error {e.number}: {e} in: {" ".join(sql.split())[:300]}', file=LOG, flush=True)
         return error_token(e.number, str(e)) + done(tok, DONE_ERROR | (DONE_MORE if rpc else 0))
     out = b''
     for n, (cols, rows, count, curcmd) in enumerate(results):
@@ -413,7 +415,11 @@ def main():
     ap.add_argument('--port', type=int, default=14330)
     ap.add_argument('--db', required=True)
     ap.add_argument('--schema', default=os.path.join(here, '..', '..', 'db', 'schema.sql'))
+    ap.add_argument('--log', help='file for the statements that failed (default: standard error)')
     a = ap.parse_args()
+    global LOG
+    if a.log:
+        LOG = open(a.log, 'a', encoding='utf-8')
     os.makedirs(os.path.dirname(os.path.abspath(a.db)), exist_ok=True)
     db = tsql.Database(a.db, a.schema)
     s = socket.socket()

@@ -22,7 +22,7 @@ namespace ralsaRa.Tests
         {
             int porta = PortaLivre();
             string arquivo = Path.Combine(Path.GetTempPath(), "ralsaRa-" + Guid.NewGuid().ToString("N") + ".db");
-            processo = Iniciar("stubs/sqlserver/tdsserver.py --port " + porta + " --db " + arquivo, porta);
+            processo = Iniciar("stubs/sqlserver/tdsserver.py --port " + porta + " --db " + arquivo + " --log " + arquivo + ".log", porta);
             Servidor = "127.0.0.1," + porta;
             Environment.SetEnvironmentVariable("SqlServer", Servidor);
             int portaS3 = PortaLivre();
