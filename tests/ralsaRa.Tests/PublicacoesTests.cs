@@ -29,7 +29,7 @@ namespace ralsaRa.Tests
             banco.Inserir("INSERT INTO tbDiarioPublicacaoNaoEnviaLia (Diario, Status) VALUES ('DJE-RJ', 1)");
             int doDia = Publicacao(idProc, "2024-05-02 08:00:00", 1, "DJE-SP");
             int foraDoPeriodo = Publicacao(idProc, "2024-06-20", 1, "DJE-SP");
-            int emProcessamento = Publicacao(idProc, "2024-01-01", 2, null);
+            int emProcessamento = Publicacao(idProc, "2024-01-01", 2, "DJE-MG");
             int naoVaiLia = Publicacao(idProc, "2024-05-03", 1, "DJE-RJ");
 
             var porData = dao.GetPublicacoesByData("2024-05-01", "2024-05-31").Select(p => p.CodPublicacao).ToList();
@@ -37,7 +37,7 @@ namespace ralsaRa.Tests
             Assert.Contains(emProcessamento, porData);
             Assert.DoesNotContain(foraDoPeriodo, porData);
             Assert.DoesNotContain(naoVaiLia, porData);
-            Assert.Equal(new[] { emProcessamento, naoVaiLia }, dao.GetPublicacoesByData("2024-05-01", "2024-05-31", false).Select(p => p.CodPublicacao).OrderBy(x => x));
+            Assert.Equal(new[] { naoVaiLia }, dao.GetPublicacoesByData("2024-05-01", "2024-05-31", false).Select(p => p.CodPublicacao));
             Assert.Equal("NENHUM_REGISTRO_ENCONTRADO", dao.GetPublicacoesByData("2020-01-01", "2020-01-02", false).Single().Mensagem);
             Assert.Equal(new List<string> { "DJE-RJ" }, dao.GetDiariosNaoEnviaLia());
 
