@@ -690,7 +690,7 @@ namespace ralsaRa.Model
                 //DADOS PADRÃO
                 using (SqlConnection conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    dadosDiligencias = conn.QueryFirstOrDefault<DadosDiligencia>(@"select AutorizadoLider, AutorizadoValnoto from tbDespesas where IdDespesa = @codTipoDiligencia", new { codTipoDiligencia = codTipoDiligencia });
+                    dadosDiligencias = conn.QueryFirstOrDefault<DadosDiligencia>(@"select AutorizadoLider, AutorizadoValnoto AS AutorizadoNelp from tbDespesas where IdDespesa = @codTipoDiligencia", new { codTipoDiligencia = codTipoDiligencia });
                 }
 
                 //DATA LIMITE EM DIAS ÚTEIS

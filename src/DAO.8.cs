@@ -112,7 +112,7 @@ namespace ralsaRa.Model
                         if (System.DBNull.Value != sqldrOs["TpArq"]) process.TpArq = (String)sqldrOs["TpArq"];
                         if (System.DBNull.Value != sqldrOs["Base64"]) process.Base64 = (String)sqldrOs["Base64"];
                         if (System.DBNull.Value != sqldrOs["Urgente"]) process.Urgente = (String)sqldrOs["Urgente"];
-                        if (System.DBNull.Value != sqldrOs["CodTipoPrazo"]) process.CodTipoPrazo = (String)sqldrOs["CodTipoPrazo"];
+                        if (System.DBNull.Value != sqldrOs["CodTipoPrazo"]) process.CodTipoPrazo = sqldrOs["CodTipoPrazo"].ToString();
                         if (System.DBNull.Value != sqldrOs["ORDER_RETORNO"]) process.ORDEM_RETORNO = Convert.ToInt32(sqldrOs["ORDER_RETORNO"]);
                         if (System.DBNull.Value != sqldrOs["ARQUIVO_RETORNO"]) process.ARQUIVO_RETORNO = Convert.ToInt32(sqldrOs["ARQUIVO_RETORNO"]);
                         if (System.DBNull.Value != sqldrOs["CodigoIntimacao"]) process.CodigoIntimacao = (String)sqldrOs["CodigoIntimacao"];

@@ -111,9 +111,9 @@ def tsql_convert(typename, value, style=None):
     if t in ('bit',):
         return 1 if str(value).lower() in ('1', 'true', '1.0') else 0
     if t in ('decimal', 'numeric', 'money'):
-        scale = int(m.group(3) or 0) if t != 'money' else 4
+        p, scale = (19, 4) if t == 'money' else (int(n or 18), int(m.group(3) or 0))
         q = decimal.Decimal(str(value)).quantize(decimal.Decimal(1).scaleb(-scale), decimal.ROUND_HALF_UP)
-        return float(q) if scale else int(q)
+        return f'{DECIMAL_MARK}{p},{scale}|{q}'  # the result column is decimal(p,s), as on SQL Server
     if t in ('float', 'real'):
         return float(value)
     if t in ('date', 'datetime', 'datetime2', 'smalldatetime'):
@@ -134,6 +134,17 @@ def tsql_convert(typename, value, style=None):
         if t in ('char', 'nchar'):
             s = s.ljust(length)
     return s
+
+
+DECIMAL_MARK = '\x01decimal:'
+
+
+def typed(v):
+    """A value from tsql_convert(decimal) -> TV('decimal'); any other value as it is."""
+    if isinstance(v, str) and v.startswith(DECIMAL_MARK):
+        ps, q = v[len(DECIMAL_MARK):].split('|')
+        return TV('decimal', decimal.Decimal(q), tuple(int(x) for x in ps.split(',')))
+    return v
 
 
 def tsql_trycast(typename, value):
@@ -616,6 +627,7 @@ class Database:
             if head == 'INSERT':
                 p['__scope_identity'] = cur.lastrowid if cur.rowcount > 0 or rows else None
             if cur.description:
+                rows = [[typed(v) for v in r] for r in rows]
                 results.append(([d[0] for d in cur.description], rows, len(rows), curcmd))
             else:
                 results.append((None, None, cur.rowcount, curcmd))
@@ -626,7 +638,7 @@ class Database:
             r = self.con.execute('SELECT ' + rw_statement([T('word', 'SELECT')] + toks)[7:], p).fetchone()
         except sqlite3.Error as e:
             raise SqlError(sql_message(e), sql_number(e))
-        v = r[0] if r else None
+        v = typed(r[0]) if r else None
         return v.value if isinstance(v, TV) else v
 
 

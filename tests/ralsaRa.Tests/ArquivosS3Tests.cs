@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
-using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Text;
 using System.Web;
 using ralsaRa.Model;
@@ -79,40 +75,13 @@ namespace ralsaRa.Tests
             Assert.Equal(pdf, s3.DownloadFile("postados/a.pdf", "max-docs").Result);
         }
 
-        // The WCF host's part: the operation context of a request to the given address.
-        private class Canal : RealProxy
-        {
-            public Canal() : base(typeof(IContextChannel)) { }
-            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-        }
-
-        private class Requisicao : RequestContext
-        {
-            private readonly Message mensagem;
-            public Requisicao(string para)
-            {
-                mensagem = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "acao");
-                mensagem.Headers.To = new Uri(para);
-            }
-            public override Message RequestMessage => mensagem;
-            public override void Abort() { }
-            public override IAsyncResult BeginReply(Message message, AsyncCallback callback, object state) => null;
-            public override IAsyncResult BeginReply(Message message, TimeSpan timeout, AsyncCallback callback, object state) => null;
-            public override void Close() { }
-            public override void Close(TimeSpan timeout) { }
-            public override void EndReply(IAsyncResult result) { }
-            public override void Reply(Message message) { }
-            public override void Reply(Message message, TimeSpan timeout) { }
-        }
-
         [Fact]
         public void LinksDaDiligencia_ApontamParaOPortalComONomeDoArquivo()
         {
             int idProc = banco.Inserir("INSERT INTO TbProcessos (Pasta) VALUES (4412)");
             banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3, IdArquivosSistema, Ordem) VALUES (@idProc, 77, 'ata.pdf', 'max-docs', '4412/ata.pdf', 5, 2)", new { idProc });
             banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3, Ordem) VALUES (@idProc, 77, 'rg.pdf', 'max-docs', '4412/rg.pdf', 1)", new { idProc });
-            var contexto = new OperationContext((IContextChannel)new Canal().GetTransparentProxy()) { RequestContext = new Requisicao("http://127.0.0.1/WebJur.svc") };
-            using (new OperationContextScope(contexto))
+            using (ContextoWcf.Requisicao("http://127.0.0.1/WebJur.svc"))
             {
                 var links = new DAO().Get_LinkBy_IdIdDiligencia("4412", "77");
                 Assert.Equal(new[] {

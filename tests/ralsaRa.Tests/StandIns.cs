@@ -4,6 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Threading;
 using Dapper;
 using Xunit;
@@ -81,6 +85,40 @@ namespace ralsaRa.Tests
         {
             if (!processo.HasExited) processo.Kill();
             if (!s3.HasExited) s3.Kill();
+        }
+    }
+
+    public static class ContextoWcf
+    {
+        // The WCF host's part: the operation context of a request to the given address.
+        private class Canal : RealProxy
+        {
+            public Canal() : base(typeof(IContextChannel)) { }
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+        }
+
+        private class RequisicaoFalsa : RequestContext
+        {
+            private readonly Message mensagem;
+            public RequisicaoFalsa(string para)
+            {
+                mensagem = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "acao");
+                mensagem.Headers.To = new Uri(para);
+            }
+            public override Message RequestMessage => mensagem;
+            public override void Abort() { }
+            public override IAsyncResult BeginReply(Message message, AsyncCallback callback, object state) => null;
+            public override IAsyncResult BeginReply(Message message, TimeSpan timeout, AsyncCallback callback, object state) => null;
+            public override void Close() { }
+            public override void Close(TimeSpan timeout) { }
+            public override void EndReply(IAsyncResult result) { }
+            public override void Reply(Message message) { }
+            public override void Reply(Message message, TimeSpan timeout) { }
+        }
+
+        public static OperationContextScope Requisicao(string para)
+        {
+            return new OperationContextScope(new OperationContext((IContextChannel)new Canal().GetTransparentProxy()) { RequestContext = new RequisicaoFalsa(para) });
         }
     }
 
