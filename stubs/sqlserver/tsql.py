@@ -545,7 +545,7 @@ CREATE = re.compile(r'CREATE\s+TABLE\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\((.*?)\n\s
 def schema_to_sqlite(tsql):
     out = []
     for name, body in CREATE.findall(re.sub(r'--[^\n]*', '', tsql)):
-        cols = []
+        cols, bits = [], []
         for line in split_args(tokenize(body)):
             col = line[0].text.strip('"')
             rest = text(line[1:])
@@ -556,7 +556,13 @@ def schema_to_sqlite(tsql):
                 cols.append(f'"{col}" INTEGER PRIMARY KEY AUTOINCREMENT')
             else:
                 cols.append(f'"{col}" {decl}{coll}')
+            if decl == 'bit':
+                bits.append(f'"{col}" = tsql_bit("{col}")')
         out.append(f'CREATE TABLE IF NOT EXISTS "{name}" ({", ".join(cols)})')
+        # SQL Server stores the strings 'true'/'false' written to a bit column as 1/0
+        for event in ('INSERT', 'UPDATE') if bits else ():
+            out.append(f'CREATE TRIGGER IF NOT EXISTS "{name}_bit_{event}" AFTER {event} ON "{name}" BEGIN '
+                       f'UPDATE "{name}" SET {", ".join(bits)} WHERE rowid = NEW.rowid; END')
     return out
 
 
@@ -578,6 +584,7 @@ class Database:
         c.create_function('tsql_convert', 2, tsql_convert)
         c.create_function('tsql_trycast', 2, tsql_trycast)
         c.create_function('isnumeric', 1, isnumeric)
+        c.create_function('tsql_bit', 1, lambda v: {'true': 1, 'false': 0}.get(v.lower(), v) if isinstance(v, str) else v)
         c.create_function('stuff', 4, stuff)
         c.create_function('xml_text', 1, xml_text)
         c.create_function('serverproperty', 1, serverproperty)
