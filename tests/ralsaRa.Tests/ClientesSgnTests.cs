@@ -29,7 +29,7 @@ namespace ralsaRa.Tests
                 Assert.True(sgn[0].CobrancaAC);
                 Assert.Equal("222.222.222-22", sgn[1].CPF);
 
-                TbClientes comCobranca = contexto.TbClientes.Single(c => c.CobrancaAC == true && c.IdCliente > 7700);
+                TbClientes comCobranca = contexto.TbClientes.Single(c => c.CobrancaAC == true && c.IdCliente > 7700 && c.IdCliente < 7800);
                 Assert.Equal("SGN Banco Sul", comCobranca.NomeInterno);
                 Assert.Equal(0, contexto.TbClientes.Count(c => c.NomeInterno == "Outro"));
             }
