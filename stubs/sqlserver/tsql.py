@@ -557,7 +557,7 @@ def schema_to_sqlite(tsql):
             else:
                 cols.append(f'"{col}" {decl}{coll}')
             if decl == 'bit':
-                bits.append(f'"{col}" = tsql_bit("{col}")')
+                bits.append(f'"{col}" = CASE lower("{col}") WHEN \'true\' THEN 1 WHEN \'false\' THEN 0 ELSE "{col}" END')
         out.append(f'CREATE TABLE IF NOT EXISTS "{name}" ({", ".join(cols)})')
         # SQL Server stores the strings 'true'/'false' written to a bit column as 1/0
         for event in ('INSERT', 'UPDATE') if bits else ():
@@ -584,7 +584,6 @@ class Database:
         c.create_function('tsql_convert', 2, tsql_convert)
         c.create_function('tsql_trycast', 2, tsql_trycast)
         c.create_function('isnumeric', 1, isnumeric)
-        c.create_function('tsql_bit', 1, lambda v: {'true': 1, 'false': 0}.get(v.lower(), v) if isinstance(v, str) else v)
         c.create_function('stuff', 4, stuff)
         c.create_function('xml_text', 1, xml_text)
         c.create_function('serverproperty', 1, serverproperty)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using System.Web;
 using ralsaRa.Model;
 using Xunit;
@@ -34,7 +35,7 @@ namespace ralsaRa.Tests
         }
 
         [Fact]
-        public void UploadDownloadLinkEDelete_DoArquivoLocal()
+        public async Task UploadDownloadLinkEDelete_DoArquivoLocal()
         {
             byte[] conteudo = new byte[70000];
             new Random(5).NextBytes(conteudo);
@@ -45,8 +46,8 @@ namespace ralsaRa.Tests
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "4410/peticao.pdf", "max-docs", idProc));
             Assert.Equal(conteudo, File.ReadAllBytes(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
-            Assert.Equal(conteudo, s3.DownloadFile("4410/peticao.pdf", "max-docs").Result);
-            Assert.Equal(Convert.ToBase64String(conteudo), s3.DownloadFileBase64("4410/peticao.pdf", "max-docs").Result);
+            Assert.Equal(conteudo, await s3.DownloadFile("4410/peticao.pdf", "max-docs")));
+            Assert.Equal(Convert.ToBase64String(conteudo), await s3.DownloadFileBase64("4410/peticao.pdf", "max-docs")));
             using (var stream = s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"))
                 Assert.Equal(conteudo, AmazonS3.ConverteStreamToByteArray(stream));
 
@@ -57,22 +58,22 @@ namespace ralsaRa.Tests
 
             Assert.True(s3.DeleteFile("4410/peticao.pdf", "max-docs"));
             Assert.False(File.Exists(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
-            Assert.Null(s3.DownloadFile("4410/peticao.pdf", "max-docs").Result);
+            Assert.Nullawait s3.DownloadFile("4410/peticao.pdf", "max-docs")));
             Assert.Null(s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"));
         }
 
         [Fact]
-        public void UploadPeloNomeDoArquivoEPostado()
+        public async Task UploadPeloNomeDoArquivoEPostado()
         {
             string caminho = Path.Combine(Path.GetTempPath(), "guia-" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(caminho, "guia de custas");
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "max-docs", "0001234-55.2024.8.26.0100"));
-            Assert.Equal("guia de custas", Encoding.UTF8.GetString(s3.DownloadFile(Path.GetFileName(caminho), "max-docs").Result));
+            Assert.Equal("guia de custas", Encoding.UTF8.GetString(await s3.DownloadFile(Path.GetFileName(caminho), "max-docs"))));
 
             byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 postado");
             Assert.True(s3.UploadFile(new ArquivoPostado(pdf), "postados/a.pdf", "max-docs"));
-            Assert.Equal(pdf, s3.DownloadFile("postados/a.pdf", "max-docs").Result);
+            Assert.Equal(pdf, await s3.DownloadFile("postados/a.pdf", "max-docs")));
         }
 
         [Fact]
