@@ -46,8 +46,8 @@ namespace ralsaRa.Tests
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "4410/peticao.pdf", "max-docs", idProc));
             Assert.Equal(conteudo, File.ReadAllBytes(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
-            Assert.Equal(conteudo, await s3.DownloadFile("4410/peticao.pdf", "max-docs")));
-            Assert.Equal(Convert.ToBase64String(conteudo), await s3.DownloadFileBase64("4410/peticao.pdf", "max-docs")));
+            Assert.Equal(conteudo, await s3.DownloadFile("4410/peticao.pdf", "max-docs"));
+            Assert.Equal(Convert.ToBase64String(conteudo), await s3.DownloadFileBase64("4410/peticao.pdf", "max-docs"));
             using (var stream = s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"))
                 Assert.Equal(conteudo, AmazonS3.ConverteStreamToByteArray(stream));
 
@@ -58,7 +58,7 @@ namespace ralsaRa.Tests
 
             Assert.True(s3.DeleteFile("4410/peticao.pdf", "max-docs"));
             Assert.False(File.Exists(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
-            Assert.Nullawait s3.DownloadFile("4410/peticao.pdf", "max-docs")));
+            Assert.Null(await s3.DownloadFile("4410/peticao.pdf", "max-docs"));
             Assert.Null(s3.DownloadFileReturnStream("4410/peticao.pdf", "max-docs"));
         }
 
@@ -69,11 +69,11 @@ namespace ralsaRa.Tests
             File.WriteAllText(caminho, "guia de custas");
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "max-docs", "0001234-55.2024.8.26.0100"));
-            Assert.Equal("guia de custas", Encoding.UTF8.GetString(await s3.DownloadFile(Path.GetFileName(caminho), "max-docs"))));
+            Assert.Equal("guia de custas", Encoding.UTF8.GetString(await s3.DownloadFile(Path.GetFileName(caminho), "max-docs")));
 
             byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 postado");
             Assert.True(s3.UploadFile(new ArquivoPostado(pdf), "postados/a.pdf", "max-docs"));
-            Assert.Equal(pdf, await s3.DownloadFile("postados/a.pdf", "max-docs")));
+            Assert.Equal(pdf, await s3.DownloadFile("postados/a.pdf", "max-docs"));
         }
 
         [Fact]
