@@ -55,6 +55,12 @@ namespace ralsaRa.Tests
             }
         }
 
+        private static bool PortaAberta(int porta)
+        {
+            try { using (new System.Net.Sockets.TcpClient("127.0.0.1", porta)) return true; }
+            catch (System.Net.Sockets.SocketException) { return false; }
+        }
+
         [Fact]
         public void EmailsDeCusta_ChegamAoServidorSmtp()
         {
@@ -69,7 +75,7 @@ namespace ralsaRa.Tests
                 Environment.SetEnvironmentVariable("SmtpHost", "127.0.0.1");
                 Environment.SetEnvironmentVariable("SmtpPort", porta.ToString());
                 Environment.SetEnvironmentVariable("SmtpEnableSsl", "false");
-                Thread.Sleep(800);
+                for (int i = 0; i < 100 && !PortaAberta(porta); i++) Thread.Sleep(100);
 
                 Assert.True(fn.EnviarEmailCustaAprovada("1234", "Carla Dias", "carla@cliente.example", "0001234-55.2024.8.26.0100", "20/03/2024", "22/03/2024"));
                 string aprovada = Mensagem(saida);
