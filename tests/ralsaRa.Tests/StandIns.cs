@@ -21,11 +21,12 @@ namespace ralsaRa.Tests
         public readonly string Servidor;
         public readonly string PastaS3 = Path.Combine(Path.GetTempPath(), "ralsaRa-s3-" + Guid.NewGuid().ToString("N"));
         private readonly Process processo, s3;
+        private readonly string arquivo;
 
         public BancoFixture()
         {
             int porta = PortaLivre();
-            string arquivo = Path.Combine(Path.GetTempPath(), "ralsaRa-" + Guid.NewGuid().ToString("N") + ".db");
+            arquivo = Path.Combine(Path.GetTempPath(), "ralsaRa-" + Guid.NewGuid().ToString("N") + ".db");
             processo = Iniciar("stubs/sqlserver/tdsserver.py --port " + porta + " --db " + arquivo + " --log " + arquivo + ".log", porta);
             Servidor = "127.0.0.1," + porta;
             Environment.SetEnvironmentVariable("SqlServer", Servidor);
@@ -85,6 +86,9 @@ namespace ralsaRa.Tests
         {
             if (!processo.HasExited) processo.Kill();
             if (!s3.HasExited) s3.Kill();
+            processo.WaitForExit();
+            File.Delete(arquivo);
+            Directory.Delete(PastaS3, true);
         }
     }
 
