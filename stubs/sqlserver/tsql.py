@@ -311,7 +311,7 @@ def normalize(toks):
 
 def split_batch(toks):
     stmts, cur, depth = [], [], 0
-    for i, t in enumerate(toks):
+    for t in toks:
         if t.kind == 'op' and t.text == ';' and depth == 0:
             if cur:
                 stmts.append(cur)
@@ -321,7 +321,7 @@ def split_batch(toks):
             depth += 1
         elif t.kind == 'op' and t.text == ')':
             depth -= 1
-        if depth == 0 and cur and t.kind == 'word' and t.text.upper() in STMT_START and starts_new(cur, t, toks, i):
+        if depth == 0 and cur and t.kind == 'word' and t.text.upper() in STMT_START and starts_new(cur, t):
             stmts.append(cur)
             cur = []
         cur.append(t)
@@ -330,7 +330,7 @@ def split_batch(toks):
     return stmts
 
 
-def starts_new(cur, t, toks, i):
+def starts_new(cur, t):
     head = cur[0].up()
     kw = t.text.upper()
     prev = cur[-1]
@@ -347,8 +347,6 @@ def starts_new(cur, t, toks, i):
         return not (head == 'UPDATE' and 'SET' not in top)
     if kw in ('INSERT', 'UPDATE', 'DELETE') and head == 'WITH':
         return 'INSERT' in top or 'UPDATE' in top or 'DELETE' in top or 'SELECT' in top[1:]
-    if kw == 'WITH':
-        return True
     return True
 
 
@@ -500,9 +498,8 @@ def rw_statement(toks):
 
 
 def rw_update(lv, top_n):
-    kws = {t.up(): i for i, t in reversed(list(enumerate(lv))) if t.kind == 'word'}
     target = lv[1].text
-    s = kws.get('SET')
+    s = next(k for k, t in enumerate(lv) if is_kw(t, 'SET'))
     # SET t.col = ... -> SET col = ...
     i = s + 1
     out = lv[:s + 1]
