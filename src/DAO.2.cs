@@ -581,7 +581,7 @@ namespace ralsaRa.Model
                         }
                         if (DBNull.Value != rdr[6])
                         {
-                            andamento.horaInclui_Andamentos = Convert.ToDateTime(rdr[6]).ToShortDateString();
+                            andamento.horaInclui_Andamentos = Convert.ToDateTime(rdr[6]).ToShortTimeString();
                         }
                         if (DBNull.Value != rdr[7])
                         {
@@ -646,7 +646,7 @@ namespace ralsaRa.Model
                         }
                         if (DBNull.Value != rdr[1])
                         {
-                            prazo.horacompromisso_Prazos = Convert.ToDateTime(rdr[1]).ToShortDateString();
+                            prazo.horacompromisso_Prazos = Convert.ToDateTime(rdr[1]).ToShortTimeString();
                         }
                         if (DBNull.Value != rdr[2])
                         {
@@ -812,6 +812,14 @@ namespace ralsaRa.Model
                         if (DBNull.Value != rdr[6])
                         {
                             custasModel.userCadastro_Valores = (string)rdr[6];
+                        }
+                        if (DBNull.Value != rdr[7])
+                        {
+                            custasModel.statusCompPgto_Valores = (string)rdr[7];
+                        }
+                        if (DBNull.Value != rdr[8])
+                        {
+                            custasModel.dtCompPgto_Valores = Convert.ToDateTime(rdr[8]).ToShortDateString();
                         }
                         if (DBNull.Value != rdr[9])
                         {

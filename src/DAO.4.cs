@@ -54,7 +54,7 @@ namespace ralsaRa.Model
                         }
                         else
                         {
-                            if (result[i - 1].MCapacit < result[i].MCapacit)
+                            if (result[i - 1].MCapacit > result[i].MCapacit)
                             {
                                 return result[i - 1].MCodigoAdvogado;
                             }

@@ -197,12 +197,12 @@ namespace ralsaRa.Model
                 {
                     bd.Dispose();
 
-                    return Convert.ToInt32(conn.ExecuteScalar(string.Format(@"update TbArquivosProcesso set IdStatusGED = 1,
+                    return conn.Execute(string.Format(@"update TbArquivosProcesso set IdStatusGED = 1,
 							  EnviarPortal = 1,
 							  DtEnviarPortal = '{0}',
 							  IdUserEnviarPortal = {1}
 					    where IdDiligencia = {2}
-                        and Pasta = {3}", Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss"), user, IdDiligencia, pasta)));
+                        and Pasta = {3}", Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss"), user, IdDiligencia, pasta));
                 }
 
 

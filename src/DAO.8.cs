@@ -548,11 +548,11 @@ namespace ralsaRa.Model
 										Obs ,
 										IdDiligencia ,
 										convert(Integer , isnull(CodCorrespondente,0))  CodCorrespondente,
-										convert(decimal , isnull(VlrRepasseCorresp,0)) VlrRepasseCorresp ,
+										convert(decimal(18,2) , isnull(VlrRepasseCorresp,0)) VlrRepasseCorresp ,
 										UserCadastro,
 										Status ,
 										Tipo,                    
-										convert(decimal , isnull(Valor,0))  Valor ,
+										convert(decimal(18,2) , isnull(Valor,0))  Valor ,
 										Origem
 									from TbcustasProcessuais
 									WHERE IdDiligencia = {0} 

@@ -67,7 +67,7 @@ namespace ralsaRa.Model
                         }
                         if (DBNull.Value != dr[4])
                         {
-                            etapa.Observaciones = "Etapa Alterada de "+Convert.ToString(dr[2]) + " para "+Convert.ToString(dr[4]);
+                            etapa.Observaciones = "Etapa Alterada de "+Convert.ToString(dr[4]) + " para "+Convert.ToString(dr[2]);
                         }
                         if (DBNull.Value != dr[3])
                         {
@@ -113,7 +113,7 @@ namespace ralsaRa.Model
                             cn.ExecuteScalar($@"UPDATE [dbo].[TbAndamProcessual] SET                               
                                         Texto = @Texto,
                                         IdCondutaQRCode = {idConduta}
-                                        where Id = {idAndamentoProcesso}", new { Texto = dadosGeracao.TextoAndamento ?? "" });
+                                        where Id = {idAndamentoLancado}", new { Texto = dadosGeracao.TextoAndamento ?? "" });
                             return idAndamentoLancado;
                         }
 

@@ -139,7 +139,7 @@ namespace ralsaRa.Model
             string retorno = "";
             try
             {
-                retorno = retorno = RemoveSpecialCharactersExtension(str.Substring(0, str.IndexOf("."))) + "." + RemoveSpecialCharactersExtension(str.Substring(str.LastIndexOf(".")));
+                retorno = retorno = RemoveSpecialCharactersExtension(str.Substring(0, str.LastIndexOf("."))) + "." + RemoveSpecialCharactersExtension(str.Substring(str.LastIndexOf(".")));
             }
             catch
             {
@@ -349,7 +349,7 @@ namespace ralsaRa.Model
         public bool eFeriado(DateTime data, bool recesso = false)
         {
             data = new DateTime(1900, data.Month, data.Day);
-            return ((Dictionary<DateTime, bool>)HttpContext.Current.Session["Feriados"]).Any(d => d.Key == data && d.Value == recesso);
+            return ((Dictionary<DateTime, bool>)HttpContext.Current.Session["Feriados"]).Any(d => d.Key == data && (!d.Value || recesso));
         }
 
         public T ConverteJSonParaObject<T>(string jsonString)

@@ -65,10 +65,10 @@ namespace ralsaRa.Tests
             int idParte = banco.Inserir("INSERT INTO tbPartes (NomeParte, Doc) VALUES ('José Lima', '11122233344')");
             banco.Inserir("INSERT INTO tbPartesProcessos (IdProc, IdParte, Status, Cliente) VALUES (@idProc, @idParte, 'RÉU', 1)", new { idProc, idParte });
             banco.Inserir("INSERT INTO TbResumosAndamentos (CodResumo, Descricao) VALUES (12, 'Citação')");
-            banco.Inserir("INSERT INTO TbAndamProcessual (IdProc, Data, Texto, CodAndamento, Status, UserCadastra, Ordem) VALUES (@idProc, '2024-04-01', 'Citado', 12, 'Válido', 'ana', 1)", new { idProc });
+            banco.Inserir("INSERT INTO TbAndamProcessual (IdProc, Data, Texto, CodAndamento, Status, UserCadastra, Ordem, HoraInclui) VALUES (@idProc, '2024-04-01', 'Citado', 12, 'Válido', 'ana', 1, '2024-04-22 09:05')", new { idProc });
             banco.Inserir("INSERT INTO TbTipoPrazo (CodTipoPrazo, DescTipoPrazo) VALUES (30, 'Contestação')");
             banco.Inserir("INSERT INTO TbPrazos (IdProc, CodTipoPrazo, DtCompromisso, Hora, Descricao, Status, DataCad, UserCad) VALUES (@idProc, 30, '2024-04-20', '2024-04-20 14:00', 'Contestar', 'P', '2024-04-02', 'ana')", new { idProc });
-            banco.Inserir("INSERT INTO TbCustasProcessuais (IDProc, Descricao, Data, Valor, Status, Tipo, UserCadastro) VALUES (@idProc, 'Guia inicial', '2024-03-16', 180.40, 'A', 'Custas', 'ana')", new { idProc });
+            banco.Inserir("INSERT INTO TbCustasProcessuais (IDProc, Descricao, Data, Valor, Status, Tipo, UserCadastro, StatusCompPgto, Dt_CompPgto) VALUES (@idProc, 'Guia inicial', '2024-03-16', 180.40, 'A', 'Custas', 'ana', 'Pago', '2024-03-08')", new { idProc });
             banco.Inserir("INSERT INTO TbCustasProcessuais (IDProc, Descricao, Data, Valor, Status, Tipo, UserCadastro) VALUES (@idProc, 'Diligência', '2024-05-10', 60, 'A', 'Custas', 'ana')", new { idProc });
 
             Processos p = Consultar("processo/5001?dtInicio=2024-03-01&dtFim=2024-03-31");
@@ -84,8 +84,12 @@ namespace ralsaRa.Tests
             Assert.Equal("Sim", p.ListaPartes.Single().clienteFC_Partes);
             Assert.Equal(501, p.ListaPartes.Single().idCliente);
             Assert.Equal("Citação", p.ListaAndamentos.Single().tipoAndamento_Andamentos);
+            Assert.Equal(new DateTime(2024, 4, 22, 9, 5, 0).ToShortTimeString(), p.ListaAndamentos.Single().horaInclui_Andamentos);
             Assert.Equal("Contestação", p.ListaPrazos.Single().tipo_Prazos);
+            Assert.Equal(new DateTime(2024, 4, 20, 14, 0, 0).ToShortTimeString(), p.ListaPrazos.Single().horacompromisso_Prazos);
             Assert.Equal("Guia inicial", p.ListaCustas.Single().descricao_Valores);
+            Assert.Equal("Pago", p.ListaCustas.Single().statusCompPgto_Valores);
+            Assert.Equal(new DateTime(2024, 3, 8).ToShortDateString(), p.ListaCustas.Single().dtCompPgto_Valores);
             Assert.Equal(2, Consultar("processo/5001?dtInicio=&dtFim=").ListaCustas.Count);
 
             Assert.Equal("ERROR_PASTA_NAO_ENCONTRADA", Consultar("processo/999999?dtInicio=&dtFim=").Mensagem);
@@ -197,7 +201,7 @@ namespace ralsaRa.Tests
             JuicioEtapaEstado fase = dao.GetAlteracoesFases("10/06/2024", "10/06/2024", null).Single();
             Assert.Equal("SIR-1", fase.IdJuicioSIR);
             Assert.Equal("0", fase.Sentido);
-            Assert.Equal("Etapa Alterada de 5 para 4", fase.Observaciones);
+            Assert.Equal("Etapa Alterada de 4 para 5", fase.Observaciones);
             Assert.Empty(dao.GetAlteracoesFases("11/06/2024", "12/06/2024", ""));
             Assert.Equal("5", dao.GetAlteracoesFases(null, null, "SIR-1").Single().IdEtapa);
         }
@@ -216,8 +220,9 @@ namespace ralsaRa.Tests
             Assert.Equal("m3", banco.Valor<string>("SELECT Motivo FROM tbLogsProcessosDiariosAPI WHERE DescLog = 'd3'"));
 
             banco.Inserir("INSERT INTO TbArquivosProcesso (Pasta, IdDiligencia, NomeArquivo) VALUES (7004, 31, 'a.pdf')");
-            dao.mudarEnviarPortalParaSim(7004, 31, 9);
-            Assert.Equal(9, banco.Valor<int>("SELECT IdUserEnviarPortal FROM TbArquivosProcesso WHERE Pasta = 7004 AND EnviarPortal = 1 AND IdStatusGED = 1"));
+            banco.Inserir("INSERT INTO TbArquivosProcesso (Pasta, IdDiligencia, NomeArquivo) VALUES (7004, 31, 'b.pdf')");
+            Assert.Equal(2, dao.mudarEnviarPortalParaSim(7004, 31, 9));
+            Assert.Equal(2, banco.Valor<int>("SELECT COUNT(*) FROM TbArquivosProcesso WHERE Pasta = 7004 AND EnviarPortal = 1 AND IdStatusGED = 1 AND IdUserEnviarPortal = 9"));
         }
     }
 }

@@ -53,8 +53,13 @@ namespace ralsaRa.Tests
             Assert.Equal(andamento, dao.VerificaAndamentoLancada(6001));
             Assert.Equal(andamento, dao.InsereAndamentosProcesso(arquivo, idProc, "ana.app", 6001, 61));
             Assert.Equal("Juntada de AR", banco.Valor<string>("SELECT Texto FROM TbAndamProcessual WHERE ID = @andamento AND CodAndamento = 15 AND IdUserInclui = 9", new { andamento }));
-            int hoje = banco.Inserir("INSERT INTO TbAndamProcessual (IdProc, CodAndamento, Status, Data) VALUES (@idProc, 16, 'Válido', @data)", new { idProc, data = DateTime.Today });
-            Assert.Equal(hoje, dao.VerificaAndamentoLancadaNoProcessoByCodAndamentoAndIdproc(idProc, 16));
+            // lançamento manual do mesmo tipo no dia: a releitura do QR Code atualiza só o andamento da conduta
+            int hoje = banco.Inserir("INSERT INTO TbAndamProcessual (IdProc, CodAndamento, Status, Data, Texto) VALUES (@idProc, 15, 'Válido', @data, 'digitado')", new { idProc, data = DateTime.Today });
+            Assert.Equal(hoje, dao.VerificaAndamentoLancadaNoProcessoByCodAndamentoAndIdproc(idProc, 15));
+            banco.Valor<int>("UPDATE tbDocumentosFluxoProcesso SET TextoAndamento = 'Juntada de AR positivo' WHERE CodFluxoProcesso = 61");
+            Assert.Equal(andamento, dao.InsereAndamentosProcesso(arquivo, idProc, "ana.app", 6001, 61));
+            Assert.Equal("Juntada de AR positivo", banco.Valor<string>("SELECT Texto FROM TbAndamProcessual WHERE ID = @andamento", new { andamento }));
+            Assert.Equal("digitado", banco.Valor<string>("SELECT Texto FROM TbAndamProcessual WHERE ID = @hoje AND IdCondutaQRCode IS NULL", new { hoje }));
 
             int justificativa = dao.InsereJustificativaProcesso(arquivo, idProc, prazo, andamento, 0, "ana.app", 6001, 61);
             Assert.True(justificativa > 0);
@@ -182,8 +187,8 @@ namespace ralsaRa.Tests
             Assert.Equal(95.40m, dao.GetValorCobradoByIdDespesaAndIdCliente(9003, 9003));
             banco.Inserir("INSERT INTO TbCustasProcessuais (IDProc, IdDiligencia, Descricao, Valor, VlrRepasseCorresp, CodCorrespondente, Data) VALUES (@idProc, @os, 'Diligência', 120.60, 60.40, 9003, '2024-09-21')", new { idProc, os });
             Custas c = dao.GetCustasByIdDiligenciaByIdProc(os, idProc).Single();
-            Assert.Equal(121m, c.Valor);
-            Assert.Equal(60m, c.VlrRepasseCorresp);
+            Assert.Equal(120.60m, c.Valor);
+            Assert.Equal(60.40m, c.VlrRepasseCorresp);
             Assert.Equal(9003, c.CodCorrespondente);
         }
     }

@@ -127,6 +127,7 @@ namespace ralsaRa.Tests
                 Assert.True(fn.eFeriado(new DateTime(2030, 11, 20)));
                 Assert.False(fn.eFeriado(new DateTime(2024, 11, 27)));
                 Assert.True(fn.eFeriado(new DateTime(2024, 11, 27), true));
+                Assert.True(fn.eFeriado(new DateTime(2024, 11, 20), true));
                 Assert.Equal(new DateTime(2024, 11, 28), fn.GetDataComDiasUteis(new DateTime(2024, 11, 26), 1, true));
             }
             finally

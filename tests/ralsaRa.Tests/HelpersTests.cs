@@ -25,6 +25,7 @@ namespace ralsaRa.Tests
             Assert.Equal("Relatrio2024", fn.RemoveSpecialCharactersExtension("Relatório 2024!"));
             Assert.Equal("Petioinicial.pdf", fn.NomeArquivoSemSpecialCharacters("Petição inicial.pdf"));
             Assert.Equal("semextensao", fn.NomeArquivoSemSpecialCharacters("semextensao"));
+            Assert.Equal("Procurao12032025.pdf", fn.NomeArquivoSemSpecialCharacters("Procuração 12.03.2025.pdf"));
             Assert.Equal("Acao de cobranca - Sao Paulo-SP", fn.SubstituiCaracterEspecial("Ação de cobrança - São Paulo/SP"));
             Assert.Null(fn.SubstituiCaracterEspecial(null));
             Assert.Equal("Acao de cobranca - Sao Paulo-SP", new Utilidades().removeCaracterEspecialString("Ação de cobrança - São Paulo/SP"));

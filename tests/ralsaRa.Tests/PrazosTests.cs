@@ -57,6 +57,9 @@ namespace ralsaRa.Tests
             Assert.Equal(402, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 900, dia, codNucleo: 20));
             // o advogado de origem fica de fora; entre 403 e 401 (mesma carga) vence a ordem da lista
             Assert.Equal(403, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 900, dia, codAdvOrigem: 402, codNucleo: 20));
+            // dois livres (402 e 404): vence a maior capacidade, a primeira da lista
+            Advogado(404, 900, 70, 3);
+            Assert.Equal(402, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 900, dia, codNucleo: 20));
             // nenhum advogado atende ao cliente
             Assert.Equal(0, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 901, dia, codNucleo: 20));
 
