@@ -486,7 +486,7 @@ CREATE TABLE TbInfoComplementarCustas (
     Id                       int,                      -- Custa.Id bound as string
     CobrancaDe               nvarchar(255),
     Data                     nvarchar(255),            -- ambiguous: date held as string in model and bound as string (datetime possible)
-    Valor                    decimal(18,2),            -- ambiguous: bound as decimal?.ToString() (culture-dependent text)
+    Valor                    nvarchar(255),            -- bound as decimal?.ToString(): text in the caller's culture
     Reembolsavel             nvarchar(255),
     Obs                      nvarchar(max),
     NumeroDocumento          nvarchar(255),
@@ -943,6 +943,12 @@ CREATE TABLE TbProcessos (
     ProcuradorCad       nvarchar(255),            -- selected but never read in C#: type guessed from name
     ProcessoPublicacao  nvarchar(255)             -- selected but never read in C#: type guessed from name
 );
+GO
+-- a new case without a folder number takes its IDProc as its folder (InsereProcesso writes no Pasta; the lookups
+-- by folder read Pasta, and DAO.10 / InserePublicacaoIncidental take the folder number as the IDProc)
+CREATE TRIGGER TbProcessos_Pasta ON TbProcessos AFTER INSERT AS
+    UPDATE TbProcessos SET Pasta = IDProc WHERE Pasta IS NULL AND IDProc IN (SELECT IDProc FROM inserted);
+GO
 
 -- TbProcessosVinculados
 -- used by: DAO.10.cs ObterTodosOsProcessos

@@ -163,7 +163,8 @@ def resultset(cols, rows):
         else:
             long_values = kind == 'varbinary' and any(v is not None and len(plain(v)) > 8000 for v in values)
         specs.append((kind, extra, long_values))
-        out += struct.pack('<IH', 0, 0x0009) + type_info(kind, extra, long_values) + b_varchar(name or '')
+        name = name if name and len(name) <= 128 else ''  # longer than a name can be: an expression's text, sent unnamed
+        out += struct.pack('<IH', 0, 0x0009) + type_info(kind, extra, long_values) + b_varchar(name)
     for r in rows:
         out += bytes([TOK_ROW]) + b''.join(encode(k, e, lv, plain(v)) for (k, e, lv), v in zip(specs, r))
     return out

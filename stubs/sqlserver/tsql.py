@@ -2,8 +2,9 @@
 
 Loads db/schema.sql (T-SQL CREATE TABLE) into a SQLite file, rewrites each T-SQL batch to SQLite by general rules
 (TOP, NOLOCK hints, ISNULL, GETDATE, SCOPE_IDENTITY, OUTPUT INSERTED, CONVERT/CAST/TRY_CAST, STUFF + FOR XML PATH,
-string +, several statements in one text, DECLARE/SET, UPDATE TOP / UPDATE ... FROM, COLLATE, ISNUMERIC, dbo.,
-[brackets]) and executes it for real. Result columns carry the SQL Server type of the table column they come from.
+string +, several statements in one text, DECLARE/SET, UPDATE TOP / UPDATE ... FROM, COLLATE and LIKE under _CI_AI,
+ISNUMERIC, dbo., [brackets]) and executes it for real; the schema's CREATE TRIGGER ... AFTER runs as SQLite triggers.
+Result columns carry the SQL Server type of the table column they come from.
 """
 import datetime
 import decimal
@@ -65,7 +66,7 @@ def _conv(kind):
     return conv
 
 
-for _k in ('int', 'smallint', 'tinyint', 'bigint', 'bit', 'datetime', 'float', 'real', 'nvarchar', 'varbinary'):
+for _k in ('int', 'smallint', 'tinyint', 'bigint', 'bit', 'datetime', 'float', 'real', 'varbinary'):
     sqlite3.register_converter(_k, _conv(_k))
 
 
@@ -100,8 +101,8 @@ def column_type(tsql_type):
 # ---------------------------------------------------------------- functions and collations registered in SQLite
 
 
-def tsql_convert(typename, value, style=None):
-    """CONVERT(type, value[, style]) and CAST(value AS type)."""
+def tsql_convert(typename, value, style=None, scale=None):
+    """CONVERT(type, value[, style]) and CAST(value AS type); scale: that of the decimal column the value comes from."""
     if value is None:
         return None
     m = re.match(r'\s*(\w+)\s*(?:\(\s*(\w+)\s*(?:,\s*(\d+))?\s*\))?', typename)
@@ -125,8 +126,10 @@ def tsql_convert(typename, value, style=None):
     if style in (103, 108) and isinstance(value, str) and parse_datetime(value):
         d = parse_datetime(value)
         value = d.strftime('%d/%m/%Y') if style == 103 else d.strftime('%H:%M:%S')
+    elif scale is not None and isinstance(value, (int, float)):
+        value = f'{decimal.Decimal(str(value)):.{scale}f}'
     elif isinstance(value, float) and value.is_integer():
-        value = str(int(value)) if t not in ('varchar', 'nvarchar', 'char', 'nchar') else repr(value)
+        value = str(int(value))
     s = str(value)
     length = 30 if n is None else (None if n.lower() == 'max' else int(n))
     if length is not None:
@@ -183,6 +186,14 @@ def fold(s, accents):
     if accents:
         s = ''.join(c for c in unicodedata.normalize('NFD', s) if not unicodedata.combining(c))
     return s
+
+
+def like_ai(pattern, value):
+    """LIKE under a _CI_AI collation (SQLite's LIKE ignores collations): case and accents ignored."""
+    if pattern is None or value is None:
+        return None
+    rx = ''.join('.*' if c == '%' else '.' if c == '_' else re.escape(c) for c in fold(str(pattern), True))
+    return re.fullmatch(rx, fold(str(value), True), re.S) is not None
 
 
 def cmp(a, b):
@@ -396,6 +407,9 @@ def rw_level(toks):
             continue
         out.append(t)
         i += 1
+    for k, t in enumerate(out):  # the MATCH operator calls like_ai
+        if is_kw(t, 'LIKE') and any(x.text == 'COLLATE CI_AI' for x in out[max(k - 2, 0):k + 3]):
+            out[k] = T('word', 'MATCH')
     return select_rules(string_plus(out))
 
 
@@ -412,11 +426,14 @@ def rw_call(name, args_toks):
         if up == 'CAST' and tname in NUMERIC_CAST:
             return T('grp', f'CAST({expr} AS {typ})')
         fn = 'tsql_trycast' if up == 'TRY_CAST' else 'tsql_convert'
-        return T('grp', f"{fn}('{typ}', {expr})", tname in CHAR_TYPES)
+        scale = decimal_scale(args_toks[:k]) if tname in CHAR_TYPES and up == 'CAST' else None
+        return T('grp', f"{fn}('{typ}', {expr}" + (f', NULL, {scale})' if scale is not None else ')'), tname in CHAR_TYPES)
     args = [rw_level(a) for a in split_args(args_toks)] if args_toks else []
     if up == 'CONVERT':
         typ = text(args_toks[:len(split_args(args_toks)[0])]).replace(' ', '')
         rest = ', '.join(text(a) for a in args[1:])
+        scale = decimal_scale(split_args(args_toks)[1]) if typ.split('(')[0].upper() in CHAR_TYPES and len(args) == 2 else None
+        rest += f', NULL, {scale}' if scale is not None else ''
         return T('grp', f"tsql_convert('{typ}', {rest})", typ.split('(')[0].upper() in CHAR_TYPES)
     body = ', '.join(text(a) for a in args)
     if up == 'ISNULL':
@@ -432,6 +449,34 @@ def rw_call(name, args_toks):
     if up == 'SUBSTRING':
         return T('grp', f'substr({body})', True)
     return T('grp', f'{name}({body})', up in STRING_FUNCS)
+
+
+SCALES = {}  # (table, column) -> scale of the schema's decimal and money columns (money shows 2 places as text)
+ALIASES = {}  # table or alias -> table, for the statement being rewritten
+NOT_ALIAS = KEYWORDS | {'INNER', 'LEFT', 'RIGHT', 'JOIN', 'CROSS', 'FULL', 'OUTER', 'ORDER', 'GROUP', 'OUTPUT', 'WITH'}
+
+
+def aliases(toks):
+    out = {}
+    tables = {tb for tb, _ in SCALES}
+    for i, t in enumerate(toks):
+        name = t.text.strip('"').lower()
+        if t.kind == 'word' and name in tables:
+            out[name] = name
+            a = toks[i + 2] if i + 2 < len(toks) and is_kw(toks[i + 1], 'AS') else toks[i + 1] if i + 1 < len(toks) else None
+            if a is not None and a.kind == 'word' and a.up() not in NOT_ALIAS:
+                out[a.text.strip('"').lower()] = name
+    return out
+
+
+def decimal_scale(toks):
+    """Scale of the decimal column that an expression starts from (e.g. ISNULL(P.Valor, 0)); None for other types."""
+    for i, t in enumerate(toks):
+        if t.kind == 'word' and not (i + 1 < len(toks) and toks[i + 1].text in ('.', '(')):
+            col = t.text.strip('"').lower()
+            q = toks[i - 2].text.strip('"').lower() if i > 1 and toks[i - 1].text == '.' else None
+            return next((SCALES[(tb, col)] for tb in ([ALIASES.get(q)] if q else ALIASES.values()) if (tb, col) in SCALES), None)
+    return None
 
 
 def string_plus(toks):
@@ -473,6 +518,8 @@ def select_rules(toks):
 
 def rw_statement(toks):
     """Statement-level rules (OUTPUT INSERTED, UPDATE TOP / FROM) after the level rewrite."""
+    global ALIASES
+    ALIASES = aliases(toks)
     head = toks[0].up()
     top_n = None
     if head == 'UPDATE' and len(toks) > 2 and is_kw(toks[1], 'TOP'):
@@ -537,11 +584,13 @@ def rw_update(lv, top_n):
 # ---------------------------------------------------------------- schema and engine
 
 CREATE = re.compile(r'CREATE\s+TABLE\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?\s*\((.*?)\n\s*\)\s*;?', re.S | re.I)
+TRIGGER = re.compile(r'CREATE\s+TRIGGER\s+(\w+)\s+ON\s+(\w+)\s+(?:AFTER|FOR)\s+(INSERT|UPDATE|DELETE)\s+AS\s+(.*?)\n\s*GO\b', re.S | re.I)
 
 
 def schema_to_sqlite(tsql):
-    out = []
-    for name, body in CREATE.findall(re.sub(r'--[^\n]*', '', tsql)):
+    out, columns = [], {}
+    tsql = re.sub(r'--[^\n]*', '', tsql)
+    for name, body in CREATE.findall(tsql):
         cols, bits = [], []
         for line in split_args(tokenize(body)):
             col = line[0].text.strip('"')
@@ -549,6 +598,9 @@ def schema_to_sqlite(tsql):
             ident = re.search(r'IDENTITY', rest, re.I)
             tm = re.match(r'\s*(\w+\s*(?:\(\s*\w+\s*(?:,\s*\d+\s*)?\))?)', rest.replace(' ( ', '(').replace(' )', ')').replace(' , ', ','))
             decl, coll = column_type(tm.group(1))
+            columns.setdefault(name.lower(), []).append(col)
+            if decl.startswith('decimal_'):
+                SCALES[(name.lower(), col.lower())] = 2 if 'money' in tm.group(1).lower() else int(decl.split('_')[2])
             if ident:
                 cols.append(f'"{col}" INTEGER PRIMARY KEY AUTOINCREMENT')
             else:
@@ -560,6 +612,15 @@ def schema_to_sqlite(tsql):
         for event in ('INSERT', 'UPDATE') if bits else ():
             out.append(f'CREATE TRIGGER IF NOT EXISTS "{name}_bit_{event}" AFTER {event} ON "{name}" BEGIN '
                        f'UPDATE "{name}" SET {", ".join(bits)} WHERE rowid = NEW.rowid; END')
+    # T-SQL triggers run once a row here: the inserted / deleted tables become that row (NEW / OLD), with the columns
+    # the body names (a datetime column would need the DT collation, which plain sqlite3 lacks)
+    for name, table, event, body in TRIGGER.findall(tsql):
+        row = 'OLD' if event.upper() == 'DELETE' else 'NEW'
+        cols = [c for c in columns[table.lower()] if re.search(rf'\b{re.escape(c)}\b', body, re.I)]
+        rowset = '(SELECT ' + ', '.join(f'{row}."{c}" AS "{c}"' for c in cols) + ')'
+        body = re.sub(r'\b(FROM|JOIN)\s+(inserted|deleted)\b', lambda m: f'{m[1]} {rowset} AS {m[2]}', body, flags=re.I)
+        stmts = '; '.join(rw_statement(st) for st in split_batch(normalize(tokenize(body))))
+        out.append(f'CREATE TRIGGER IF NOT EXISTS "{name}" AFTER {event.upper()} ON "{table}" BEGIN {stmts}; END')
     return out
 
 
@@ -577,10 +638,12 @@ class Database:
         c = self.con
         c.create_collation('DT', collate_dt)
         c.create_collation('CI_AI', lambda a, b: cmp(fold(a, True), fold(b, True)))
+        c.create_function('tsql_convert', 4, tsql_convert)
         c.create_function('tsql_convert', 3, tsql_convert)
         c.create_function('tsql_convert', 2, tsql_convert)
         c.create_function('tsql_trycast', 2, tsql_trycast)
         c.create_function('isnumeric', 1, isnumeric)
+        c.create_function('match', 2, like_ai)
         c.create_function('stuff', 4, stuff)
         c.create_function('xml_text', 1, xml_text)
         c.create_function('serverproperty', 1, serverproperty)

@@ -131,19 +131,20 @@ namespace ralsaRa.Tests
                 int idProc = dao.InsereProcesso(processo, codAdv, null, null, null, 601, null, null, 4, null, "ana", 88, "Réu");
                 Assert.True(idProc > 0);
                 Assert.Equal(1500.25, banco.Valor<double>("SELECT VlrCausa FROM TbProcessos WHERE IDProc = @idProc AND Vara = 2 AND CodAdvogado = 71 AND Estrategico = 'Sim' AND PosicaoFC = 'Réu'", new { idProc }));
+                Assert.Equal(idProc, dao.GetIdProcByPasta(idProc));
                 Assert.Equal(-1, dao.InsereProcesso(new Processo { DtDistribuicao = "sem data" }, null, null, null, null, 601, null, null, 4, null, "ana", 88));
                 Assert.True(dao.AtualizarCodMateria("8", idProc));
                 Assert.False(dao.AtualizarCodMateria("0", idProc));
                 Assert.Equal(8, banco.Valor<int>("SELECT CodMateria FROM TbProcessos WHERE IDProc = @idProc", new { idProc }));
 
-                int idParte = dao.InsereParte(new Parte { NomeParte = "Empresa Cliente SA", DocParte = "12.345.678/0001-99" }, 3);
+                int idParte = dao.InsereParte(new Parte { NomeParte = "Empresa Cliente Atlântica SA", DocParte = "12.345.678/0001-99" }, 3);
                 int codContraria = dao.InsereParteContraria(" Dra. Sonia ", "SP999", 3);
                 Assert.Equal(codContraria, dao.GetParteContrariaByNomeAndDoc("Dra. Sonia", "SP-999"));
                 Assert.True(dao.InserePartesProcesso(idProc, idParte, "autor", true, codContraria, true) > 0);
                 Assert.Equal("J", banco.Valor<string>("SELECT TipoDev FROM tbPartes WHERE IdParte = @idParte", new { idParte }));
                 Assert.Equal("AUTOR", banco.Valor<string>("SELECT Status FROM tbPartesProcessos WHERE IdProc = @idProc AND Cliente = 1", new { idProc }));
 
-                Parte cliente = dao.GetParteClienteByNome("empresa cliente%");
+                Parte cliente = dao.GetParteClienteByNome("empresa cliente atlantica%");
                 Assert.Equal(idParte, cliente.CodParte);
                 Assert.Equal("12345678000199", cliente.DocParte);
             }
@@ -161,6 +162,8 @@ namespace ralsaRa.Tests
             Assert.Equal("e-SAJ", dao.GetListaSistemaTJ().Single(s => s.IdSistemaTJ == 3).Descricao);
             Assert.DoesNotContain(dao.GetListaSistemaTJ(), s => s.IdSistemaTJ == 4);
             Assert.Equal(3, dao.GetListaSistemaTJ("E-SAJ").Single().IdSistemaTJ);
+            banco.Inserir("INSERT INTO tbSistemasTJ (Id, UF, Descricao, Status) VALUES (5, 'SP', 'PJe - Justiça do Trabalho', 1)");
+            Assert.Equal(5, dao.GetListaSistemaTJ("%justica%").Single().IdSistemaTJ);
             Assert.Equal(3, dao.GetSistemaTJByDesc("e-SAJ", " sp"));
             Assert.Equal(3, dao.GetSistemaTJ(3, "SP"));
             Assert.Equal(0, dao.GetSistemaTJ(3, "RJ"));

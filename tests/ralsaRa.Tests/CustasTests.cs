@@ -71,8 +71,12 @@ namespace ralsaRa.Tests
             Custa custa = NovaCusta();
             custa.Id = 77;
             custa.Urgente = true;
+            var culturaAnterior = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
             int idInfo = dao.SalvarCustasTbInfoComplementarCustas(custa);
+            Thread.CurrentThread.CurrentCulture = culturaAnterior;
             Assert.True(idInfo > 0);
+            Assert.Equal("250,75", banco.Valor<string>("SELECT Valor FROM TbInfoComplementarCustas WHERE IdInfoComplementarCustas = @idInfo", new { idInfo }));
             Assert.Equal("Guia de preparo", banco.Valor<string>("SELECT CobrancaDe FROM TbInfoComplementarCustas WHERE IdInfoComplementarCustas = @idInfo AND Id = 77 AND Urgente = 1", new { idInfo }));
 
             var doc = new Documento { Pasta = "9501", TipoDocumento = "Guia", NomeArquivo = "guia.pdf", NomeArquivoWeb = "guia_web.pdf", DtCadastro = new DateTime(2024, 10, 15), UserCadastro = "ana", BucketName = "max-docs" };

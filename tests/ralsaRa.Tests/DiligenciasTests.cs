@@ -94,7 +94,7 @@ namespace ralsaRa.Tests
             int idProc = Processo(9002);
             banco.Inserir("INSERT INTO TbDespesas (IdDespesa, Despesa, TipoDiligencia, AutorizadoLider, AutorizadoValnoto) VALUES (9002, 'Audiência', 'Audiência', 1, 0)");
             int prazo = banco.Inserir("INSERT INTO TbPrazos (IdProc, IdItemAC) VALUES (@idProc, 321)", new { idProc });
-            int nova = banco.Inserir("INSERT INTO tbDiligencias (IdProc, IdDespesa, IdCorrespondente, Data, DataLimite, Hora, HoraAutorizado, VlrContratado, IdPrazos) VALUES (@idProc, 9002, 9002, '2024-08-05', '2024-08-09', '2024-08-05 14:30:00', '2024-08-05 14:30:45', 150.5, @prazo)", new { idProc, prazo });
+            int nova = banco.Inserir("INSERT INTO tbDiligencias (IdProc, IdDespesa, IdCorrespondente, Data, DataLimite, Hora, HoraAutorizado, VlrContratado, IdPrazos) VALUES (@idProc, 9002, 9002, '2024-08-05', '2024-08-09', '2024-08-05 14:30:00', '2024-08-05 14:30:45', 180, @prazo)", new { idProc, prazo });
             int editada = banco.Inserir("INSERT INTO tbDiligencias (IdProc, IdDespesa, IdCorrespondente, Data, IdItemAC, Obs) VALUES (@idProc, 9002, 9002, '2024-08-06', 77, 'Levar preposto')", new { idProc });
 
             Audiencia a = dao.GetNovaDiligenciaByID(nova, "");
@@ -103,6 +103,8 @@ namespace ralsaRa.Tests
             Assert.Equal("09/08/2024", a.DataLimite);
             Assert.Equal("14:30:45", a.HorarioPauta);
             Assert.Equal("3 Vara Cível", a.VaraTribunal);
+            Assert.Equal("1000.00", a.Contingencia);
+            Assert.Equal("180", a.ValorContratado);
             Assert.Equal("123.456.789-00", a.CNPJCliente);
             Assert.Equal("9002", a.ID);
             Assert.Equal("Audiência", a.TipoDiligencia);

@@ -27,6 +27,7 @@ namespace ralsaRa.Tests
         {
             int idProc = banco.Inserir("INSERT INTO TbProcessos (Pasta, NumProcessoCNJ, IdNucleo, IdCliente, CodMateria, CodCorrespondente) VALUES (8001, '0008001-11.2024.8.26.0100', 6, 801, 2, 15)");
             banco.Inserir("INSERT INTO tbDiarioPublicacaoNaoEnviaLia (Diario, Status) VALUES ('DJE-RJ', 1)");
+            banco.Inserir("INSERT INTO tbDiarioPublicacaoNaoEnviaLia (Diario, Status) VALUES ('', 1)");
             int doDia = Publicacao(idProc, "2024-05-02 08:00:00", 1, "DJE-SP");
             int foraDoPeriodo = Publicacao(idProc, "2024-06-20", 1, "DJE-SP");
             int emProcessamento = Publicacao(idProc, "2024-01-01", 2, "DJE-MG");
