@@ -28,7 +28,7 @@ namespace ralsaRa.Model
             this.Region = dados.Region;
         }
 
-        private RegionEndpoint GetRegion()
+        internal RegionEndpoint GetRegion()
         {
             switch (Region)
             {
@@ -73,7 +73,7 @@ namespace ralsaRa.Model
             {
                 string contentType = "";
 
-                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
                 PutObjectRequest request = new PutObjectRequest
                 {
                     BucketName = bucketName,
@@ -91,9 +91,11 @@ namespace ralsaRa.Model
                     {
                         string numeroPasta = new DAO().GetNumeroDaPastaByProcesso(idProc);
 
-                        FileStream fs = File.OpenRead(FilePath);
-                        Stream file = new MemoryStream();
-                        fs.CopyTo(file);
+                        using (FileStream fs = File.OpenRead(FilePath))
+                        {
+                            Stream file = new MemoryStream();
+                            fs.CopyTo(file);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -115,7 +117,7 @@ namespace ralsaRa.Model
             {
                 string contentType = "";
 
-                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
                 PutObjectRequest request = new PutObjectRequest
                 {
                     BucketName = bucketName,
@@ -129,9 +131,11 @@ namespace ralsaRa.Model
                 #region Salvando Documento
                 try
                 {
-                    FileStream fs = File.OpenRead(FilePath);
-                    Stream file = new MemoryStream();
-                    fs.CopyTo(file);
+                    using (FileStream fs = File.OpenRead(FilePath))
+                    {
+                        Stream file = new MemoryStream();
+                        fs.CopyTo(file);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -157,7 +161,7 @@ namespace ralsaRa.Model
             try
             {
                 string contentType = file.ContentType;
-                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
                 PutObjectRequest request = new PutObjectRequest
                 {
                     BucketName = bucketName,
@@ -183,7 +187,7 @@ namespace ralsaRa.Model
             byte[] bytes = null;
             try
             {
-                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
                 GetObjectRequest request = new GetObjectRequest
                 {
                     BucketName = BucketName,
@@ -204,7 +208,8 @@ namespace ralsaRa.Model
 
         public async Task<string> DownloadFileBase64(string NomeArquivo, string BucketName)
         {
-            return Convert.ToBase64String(await DownloadFile(NomeArquivo, BucketName));
+            byte[] bytes = await DownloadFile(NomeArquivo, BucketName);
+            return bytes == null ? null : Convert.ToBase64String(bytes);
         }
 
         public Stream DownloadFileReturnStream(string NomeArquivo, string BucketName)
@@ -242,7 +247,7 @@ namespace ralsaRa.Model
         {
             try
             {
-                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
                 var deleteRequest = new DeleteObjectRequest
                 {
                     BucketName = BucketName,
@@ -282,7 +287,7 @@ namespace ralsaRa.Model
 
             try
             {
-                var client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), RegionEndpoint.USEast1);
+                var client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
 
                 GetPreSignedUrlRequest request1 = new GetPreSignedUrlRequest
                 {

@@ -38,16 +38,15 @@ namespace ralsaRa.Model
             return Environment.GetEnvironmentVariable(chave) ?? System.Configuration.ConfigurationManager.AppSettings[chave] ?? padrao;
         }
 
+        // Endereço do próprio serviço (configuração do servidor): escolhe o ambiente, nunca um cabeçalho da requisição
+        public static Uri EnderecoServico => new Uri(Configuracao("ServiceUrl", "http://127.0.0.1:8080/"));
+
         public BDConn()
         {
             conn = new SqlConnection();
             try
             {
-                Uri OriginalUri = OperationContext.Current?.RequestContext?.RequestMessage?.Headers?.To;
-                if (OriginalUri == null)
-                {
-                    OriginalUri = HttpContext.Current?.Request?.UrlReferrer;
-                }
+                Uri OriginalUri = EnderecoServico;
 
                 if (OriginalUri != null && OriginalUri.OriginalString.Contains("localhost"))
                 {
@@ -83,7 +82,7 @@ namespace ralsaRa.Model
         {
             try
             {
-                Uri OriginalUri = OperationContext.Current?.RequestContext?.RequestMessage?.Headers?.To;
+                Uri OriginalUri = EnderecoServico;
                 if (OriginalUri != null && OriginalUri.OriginalString.Contains("localhost"))
                 {
                     server = Configuracao("SqlServer", "sqlserver.example");

@@ -70,7 +70,7 @@ namespace ralsaRa.Model
                     p.Id,
                     p.IdAdvogado,
 	                a.NomeAdvogado AS Advogado,
-                    STUFF((SELECT ' / ' + CAST(tn.DescNucleo AS VARCHAR) FROM tbTipoNucleo tn INNER JOIN TbPubResponsaveisNucleos ptn ON ptn.IdTipoNucleo = tn.Id 
+                    STUFF((SELECT ' / ' + CAST(tn.DescNucleo AS VARCHAR(MAX)) FROM tbTipoNucleo tn INNER JOIN TbPubResponsaveisNucleos ptn ON ptn.IdTipoNucleo = tn.Id 
                     WHERE ptn.CodAdvogado = a.CodAdvogado FOR XML PATH ('')), 1, 3, '' ) Nucleo,
                     a.UserAdv,
                     p.IdUserCadastra,

@@ -19,9 +19,9 @@ namespace ralsaRa.Model
         {
             Processos processos = new Processos();
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 //SELECIONA DADOS DO PROCESSO
@@ -372,6 +372,8 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
+                processos.Mensagem = (ex.InnerException ?? ex).ToString();
             }
             return processos;
         }
@@ -380,9 +382,9 @@ namespace ralsaRa.Model
         {
             int IdProcesso = 0;
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 //SELECIONA DADOS DO PROCESSO
@@ -411,6 +413,7 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
             }
             return IdProcesso;
         }
@@ -460,9 +463,9 @@ namespace ralsaRa.Model
         {
             List<Partes> partes = new List<Partes>();
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 SqlCommand myCommand = new SqlCommand(string.Format(@"SELECT D.NomeParte, d.DOC, p.status AS TipoParte, CASE WHEN p.cliente = 0 THEN 'Não' ELSE 'Sim' END AS ClienteFC, p.CitacaoValida, p.DtCitacaoValida, p.userCitacaoValida, 
@@ -527,6 +530,7 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
             }
             return partes;
         }
@@ -536,9 +540,9 @@ namespace ralsaRa.Model
         {
             List<AndamProcessual> amprocessuais = new List<AndamProcessual>();
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 SqlCommand myCommand = new SqlCommand(string.Format(@" Select Ordem, Data, ra.descricao as TipoAndamento, Texto, UserCadastra, DataInclui, HoraInclui, Status, DataAltera, UserAltera, DtLibera, EnviadoNectar
@@ -613,6 +617,7 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
             }
             return amprocessuais;
         }
@@ -621,9 +626,9 @@ namespace ralsaRa.Model
         {
             List<Prazos> prazos = new List<Prazos>();
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 SqlCommand myCommand = new SqlCommand(string.Format(@" Select DtCompromisso, Hora as Horacompromisso, TP.DescTipoPrazo, Descricao, Status, DataCad as DtCadastro, UserCad as Usercadastro
@@ -677,6 +682,7 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
             }
             return prazos;
         }
@@ -739,9 +745,9 @@ namespace ralsaRa.Model
         {
             List<Custas> Custas = new List<Custas>();
 
+            BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn objConexoes = new BDConn(new BDConn().CriarConexaoEntity());
                 objConexoes.conn.Open();
 
                 StringBuilder cmdSql = new StringBuilder();
@@ -859,6 +865,7 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objConexoes.conn.Close();
             }
 
             return Custas;

@@ -30,7 +30,7 @@ namespace ralsaRa.Model
             if (!idEstado.HasValue)
                 idEstado = 0;
 
-            List<DetalhesAdvogados> result = ListaAdvogados(dtCompromisso, codTipoPrazo, idGrupo, idCliente, idNucleoProc, classificacaoTipoPrazo, tipoNucleo, codAdvOrigem, codMateria, codNucleo, idEstado.Value);
+            List<DetalhesAdvogados> result = ListaAdvogados(dtCompromisso, codTipoPrazo, idGrupo, idCliente, codNucleo, classificacaoTipoPrazo, tipoNucleo, codAdvOrigem, codMateria, idNucleoProc, idEstado.Value);
 
             // existe só um registro. identificar e retornar
             if (result.Count == 1)

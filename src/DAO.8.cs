@@ -20,11 +20,10 @@ namespace ralsaRa.Model
         public List<ProcessosWebJur> GetProcessosWebJur()
         {
             var Processos = new List<ProcessosWebJur>();
+            var opencon = new BDConn();
+            BDConn objbdconn = new BDConn(opencon.CriarConexaoEntity());
             try
             {
-                var opencon = new BDConn();
-                BDConn objbdconn = new BDConn(opencon.CriarConexaoEntity());
-
                 objbdconn.conn.Open();
                 SqlCommand cmd = new SqlCommand(
                         @" SELECT
@@ -137,6 +136,8 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
+                objbdconn.conn.Close();
+                throw;
             }
 
             return Processos;
@@ -189,7 +190,7 @@ namespace ralsaRa.Model
 
                                 var a = GerarUrlPorTempoDeterminado((String)sqldrselect["NomeArquivoBucketS3"], (String)sqldrselect["BucketName"], 30);
 
-                                var myUriC = OperationContext.Current.RequestContext.RequestMessage.Headers.To;
+                                var myUriC = BDConn.EnderecoServico;
                                 string linkSP = "";
                                 if (!myUriC.OriginalString.Contains("homolog"))
                                 {
@@ -199,7 +200,7 @@ namespace ralsaRa.Model
                                 {
                                     linkSP = "https://homolog.docportal.example";
                                 }
-                                linkSP = linkSP + "/SuperTotal/Documento/DownloadDocumentos/?NomeArquivo=" + NomeArquivo + "&IdArquivosSistema=" + IdArquivosSistema;
+                                linkSP = linkSP + "/SuperTotal/Documento/DownloadDocumentos/?NomeArquivo=" + Uri.EscapeDataString(NomeArquivo) + "&IdArquivosSistema=" + IdArquivosSistema;
 
                                 objLinks.Add(linkSP);
                             }
@@ -213,10 +214,12 @@ namespace ralsaRa.Model
                 catch (Exception ex)
                 {
                     objbdconn.conn.Close();
+                    throw;
                 }
             }
             catch (Exception ex)
             {
+                throw;
             }
 
             return objLinks;
@@ -285,7 +288,7 @@ namespace ralsaRa.Model
                 DadosS3 dados = GetDadosS3();
                 AccessKeyID = dados.AccessKeyID;
                 SecretAccessKey = dados.SecretAccessKey;
-                AmazonS3Client objS3Client = new AmazonS3Client(new BasicAWSCredentials(AccessKeyID, SecretAccessKey), RegionEndpoint.USEast1);
+                AmazonS3Client objS3Client = new AmazonS3Client(new BasicAWSCredentials(AccessKeyID, SecretAccessKey), new AmazonS3().GetRegion());
 
                 GetPreSignedUrlRequest request = new GetPreSignedUrlRequest
                 {
@@ -497,10 +500,10 @@ namespace ralsaRa.Model
         public decimal GetValorCobradoByIdDespesaAndIdCliente(int idDespesa, int codCliente)
         {
             decimal valorCobrado = 0;
+            var opencon = new BDConn();
+            BDConn objbdconn = new BDConn(opencon.CriarConexaoEntity());
             try
             {
-                var opencon = new BDConn();
-                BDConn objbdconn = new BDConn(opencon.CriarConexaoEntity());
                 objbdconn.conn.Open();
                 SqlCommand objsqlcomselect = new SqlCommand(
                 String.Format(
@@ -521,7 +524,8 @@ namespace ralsaRa.Model
             }
             catch (Exception ex)
             {
-
+                objbdconn.conn.Close();
+                throw;
             }
             return valorCobrado;
         }

@@ -14,9 +14,9 @@ namespace ralsaRa.Model
         public List<JuicioEtapaEstado> GetAlteracoesFases(string dtInicio, string dtFim, string controleCliente)
         {
             List<JuicioEtapaEstado> lstFases = new List<JuicioEtapaEstado>();
+            BDConn conn = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn conn = new BDConn(new BDConn().CriarConexaoEntity());
                 conn.conn.Open();
 
                 string sql = "";
@@ -84,7 +84,8 @@ namespace ralsaRa.Model
             }
             catch (Exception e)
             {
-
+                conn.conn.Close();
+                throw;
             }
             return lstFases;
         }
@@ -309,7 +310,7 @@ namespace ralsaRa.Model
                 {
                     conn.Dispose();
                     if (cn.Execute($@"UPDATE tbAcoesEtapaFluxoProcesso SET 
-                                    DataConclusao = '{DateTime.Now.ToString()}'
+                                    DataConclusao = '{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}'
                                 where CodAcaoEtapaFluxoProcesso = {idConduta}") > 0)
                     {
                         return true;
@@ -423,7 +424,7 @@ namespace ralsaRa.Model
             }
             catch (Exception e)
             {
-
+                dadosGeracao = null;
             }
 
             return dadosGeracao;
@@ -533,7 +534,7 @@ namespace ralsaRa.Model
                 using (SqlConnection cn = new SqlConnection(conn.conn.ConnectionString))
                 {
                     conn.Dispose();
-                    return cn.ExecuteScalar<int>($"Select COUNT(ID) from TbAndamProcessual WHERE IdProc = {IdProc} and IdExterno = {IdExterno} and Status = 'Válido' ");
+                    return cn.ExecuteScalar<int>($"Select COUNT(ID) from TbAndamProcessual WHERE IdProc = {IdProc} and IdExterno = @IdExterno and Status = 'Válido' ", new { IdExterno });
                 }
             }
             catch (Exception e)
@@ -549,7 +550,7 @@ namespace ralsaRa.Model
                 using (SqlConnection cn = new SqlConnection(conn.conn.ConnectionString))
                 {
                     conn.Dispose();
-                    return cn.ExecuteScalar<int>($"Select COUNT(ID) from TbPrazos WHERE IdProc = {IdProc} and IdExterno = {IdExterno} ");
+                    return cn.ExecuteScalar<int>($"Select COUNT(ID) from TbPrazos WHERE IdProc = {IdProc} and IdExterno = @IdExterno ", new { IdExterno });
                 }
             }
             catch (Exception e)

@@ -331,6 +331,10 @@ namespace ralsaRa.Model
             {
                 return false;
             }
+            finally
+            {
+                smtpClient.Dispose();
+            }
         }
 
         public DateTime GetDataComDiasUteis(DateTime dataInicial, int diasUteis, bool recesso = false)

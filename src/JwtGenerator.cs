@@ -8,8 +8,8 @@ namespace ralsaRa.Model
 {
     public class JwtGenerator
     {
-        // Chave secreta para assinatura do token
-        private static readonly string SecretKey = GenerateSecretKey();
+        // Chave secreta para assinatura do token: a configuração JwtSecretKey, a mesma em todas as instâncias e reinícios (sem ela, uma chave aleatória por processo)
+        private static readonly string SecretKey = BDConn.Configuracao("JwtSecretKey", null) ?? GenerateSecretKey();
 
         /// <summary>
         /// Gera o token JWT com as claims padronizadas: idUsuario, jti e iat

@@ -184,6 +184,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -223,6 +227,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
         }
 
         public int GetEstruturaOrganizacionalByDesc(string EstruturaOrganizacional)
@@ -255,6 +263,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -300,6 +312,10 @@ namespace ralsaRa.Model
             {
                 return retorno;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -333,6 +349,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -368,6 +388,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -401,6 +425,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -433,6 +461,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -473,6 +505,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -518,6 +554,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -542,6 +582,7 @@ namespace ralsaRa.Model
                                 SET 
                                 FORMULARIOPROPOSTA = @FormularioProposta,
                                 LINKINSTRUMENTO = @LinkInstrumento
+                                OUTPUT INSERTED.ID_SOLICITACAO 
                                 WHERE 
                                 	NumContratoSAP  = @NContratoSAP", BD.conn))
                 {
@@ -558,6 +599,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -603,6 +648,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -637,6 +686,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -669,6 +722,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -716,6 +773,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -748,6 +809,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }
@@ -792,6 +857,10 @@ namespace ralsaRa.Model
             {
                 return 0;
             }
+            finally
+            {
+                BD.conn.Close();
+            }
             return retorno;
         }
 
@@ -824,6 +893,10 @@ namespace ralsaRa.Model
             catch (Exception)
             {
                 return 0;
+            }
+            finally
+            {
+                BD.conn.Close();
             }
             return retorno;
         }

@@ -20,11 +20,10 @@ namespace ralsaRa.Model
             int contTry = 0;
             do
             {
+                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
 
                 try
                 {
-                    BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
-
                     funcoes fn = new funcoes();
 
                     try
@@ -71,7 +70,7 @@ namespace ralsaRa.Model
                         cmdTarefa.Parameters.Add(new SqlParameter("@IdSistemaTJ", novoProcesso.IdSistemaTJ <= 0 ? null : (int?)novoProcesso.IdSistemaTJ));
                         cmdTarefa.Parameters.Add(new SqlParameter("@Polo", poloEscritorio));
                         cmdTarefa.Parameters.Add(new SqlParameter("@IdExterno", novoProcesso.IdExterno));
-                        cmdTarefa.Parameters.Add(new SqlParameter("@idnaturezajuridica", novoProcesso.IdNaturezaJuridica ?? (object)DBNull.Value));
+                        cmdTarefa.Parameters.Add(new SqlParameter("@idnaturezajuridica", codNaturezaJuridica ?? novoProcesso.IdNaturezaJuridica ?? (object)DBNull.Value));
 
                         if (!string.IsNullOrEmpty(novoProcesso.ValorCausa))
                         {
@@ -102,6 +101,7 @@ namespace ralsaRa.Model
 
                 catch (Exception ex)
                 {
+                    doados.conn.Close();
                     contTry += 1;
                     if (contTry == 10)
                     {
@@ -132,9 +132,9 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
+            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
                 funcoes fn = new funcoes();
                 try
                 {
@@ -175,6 +175,7 @@ namespace ralsaRa.Model
 
             catch (Exception ex)
             {
+                doados.conn.Close();
                 ret = -1;
             }
 
@@ -185,9 +186,9 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
+            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
                 funcoes fn = new funcoes();
                 try
                 {
@@ -254,6 +255,7 @@ namespace ralsaRa.Model
 
             catch (Exception ex)
             {
+                doados.conn.Close();
                 ret = -1;
             }
 
@@ -264,9 +266,9 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
+            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
                 funcoes fn = new funcoes();
                 try
                 {
@@ -305,6 +307,7 @@ namespace ralsaRa.Model
 
             catch (Exception ex)
             {
+                doados.conn.Close();
                 ret = -1;
             }
 
@@ -341,7 +344,7 @@ namespace ralsaRa.Model
                     {
                         cmd.Parameters.Add(new SqlParameter("@docParte", docParte));
                     }
-                    if (!string.IsNullOrEmpty(docFormatado))
+                    if (!string.IsNullOrEmpty(docParte))
                     {
                         cmd.Parameters.Add(new SqlParameter("@docFormatado", docFormatado));
                     }
@@ -486,7 +489,7 @@ namespace ralsaRa.Model
                     {
                         cmd.Parameters.Add(new SqlParameter("@docParte", docParte));
                     }
-                    if (!string.IsNullOrEmpty(docFormatado))
+                    if (!string.IsNullOrEmpty(docParte))
                     {
                         cmd.Parameters.Add(new SqlParameter("@docFormatado", docFormatado));
                     }

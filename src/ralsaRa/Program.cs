@@ -24,7 +24,7 @@ namespace ralsaRa
 
         public static void Main(string[] args)
         {
-            string url = BDConn.Configuracao("ServiceUrl", "http://127.0.0.1:8080/");
+            string url = BDConn.EnderecoServico.OriginalString;
             using (WebServiceHost host = Iniciar(url))
             {
                 Console.WriteLine("ralsaRa ouvindo em " + url);

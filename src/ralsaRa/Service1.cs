@@ -81,7 +81,7 @@ namespace ralsaRa
                 return retorno.InformarError("Prazo inválido.");
 
             double valor;
-            if (!double.TryParse((contrato.Valor ?? "").Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out valor))
+            if (!double.TryParse(contrato.Valor, NumberStyles.Number, new CultureInfo("pt-BR"), out valor))
                 return retorno.InformarError("Valor inválido.");
 
             long nContratoSAP = 0;
@@ -105,8 +105,8 @@ namespace ralsaRa
             int idSolicitacao;
             if (instrumento.IdSolicitacao > 0 && repositorio.GetIdSolicitacaoByIdSolicitacao(instrumento.IdSolicitacao) > 0)
                 idSolicitacao = repositorio.UpdateInstrumentoJuridicoByIdSolicitacao(instrumento);
-            else if (instrumento.IdSolicitacao <= 0 && (idSolicitacao = repositorio.GetIdSolicitacaoByNumContrato(instrumento.NContratoSAP)) > 0)
-                repositorio.UpdateInstrumentoJuridicoByNContrato(instrumento);
+            else if (instrumento.IdSolicitacao <= 0 && repositorio.GetIdSolicitacaoByNumContrato(instrumento.NContratoSAP) > 0)
+                idSolicitacao = repositorio.UpdateInstrumentoJuridicoByNContrato(instrumento);
             else
                 idSolicitacao = instrumento.IdSolicitacao > 0 ? repositorio.InsertInstrumentoJuridico(instrumento) : repositorio.InsertInstrumentoJuridicoByNContrato(instrumento);
 

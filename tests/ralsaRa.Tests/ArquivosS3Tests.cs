@@ -45,6 +45,7 @@ namespace ralsaRa.Tests
 
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "4410/peticao.pdf", "max-docs", idProc));
+            new FileStream(caminho, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             Assert.Equal(conteudo, File.ReadAllBytes(Path.Combine(banco.PastaS3, "max-docs", "4410", "peticao.pdf")));
             Assert.Equal(conteudo, await s3.DownloadFile("4410/peticao.pdf", "max-docs"));
             Assert.Equal(Convert.ToBase64String(conteudo), await s3.DownloadFileBase64("4410/peticao.pdf", "max-docs"));
@@ -69,11 +70,31 @@ namespace ralsaRa.Tests
             File.WriteAllText(caminho, "guia de custas");
             var s3 = new AmazonS3();
             Assert.True(s3.UploadFileToPath(caminho, "max-docs", "0001234-55.2024.8.26.0100"));
+            new FileStream(caminho, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             Assert.Equal("guia de custas", Encoding.UTF8.GetString(await s3.DownloadFile(Path.GetFileName(caminho), "max-docs")));
 
             byte[] pdf = Encoding.ASCII.GetBytes("%PDF-1.4 postado");
             Assert.True(s3.UploadFile(new ArquivoPostado(pdf), "postados/a.pdf", "max-docs"));
             Assert.Equal(pdf, await s3.DownloadFile("postados/a.pdf", "max-docs"));
+        }
+
+        [Fact]
+        public void RegiaoDoParametro_ValeParaOsLinks()
+        {
+            // os links assinados não vão à rede: sem o stand-in apontam para o S3 da região configurada
+            string endpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3");
+            banco.Valor<int>("UPDATE tbParametro SET ValorParametro = 'SAEast1' WHERE DescParametro = 'Region'");
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", null);
+            try
+            {
+                Assert.Contains(".s3.sa-east-1.amazonaws.com/", new AmazonS3().GerarUrlPorTempo("sa/guia.txt", "max-docs").URL);
+                Assert.Contains(".s3.sa-east-1.amazonaws.com/", new DAO().GerarUrlPorTempoDeterminado("sa/guia.txt", "max-docs").URL);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", endpoint);
+                banco.Valor<int>("UPDATE tbParametro SET ValorParametro = 'USEast1' WHERE DescParametro = 'Region'");
+            }
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Data.SqlClient;
 using ralsaRa.Model;
 using Xunit;
@@ -43,11 +44,30 @@ namespace ralsaRa.Tests
         }
 
         [Fact]
+        public void Ambiente_VemDoEnderecoDoServicoENaoDaRequisicao()
+        {
+            using (ContextoWcf.Requisicao("http://localhost/Service1.svc"))
+            {
+                Assert.Contains("Initial Catalog=CLIENTE_PROD", new BDConn().conn.ConnectionString);
+                Assert.Contains("Initial Catalog=CLIENTE_PROD", new BDConn().CriarConexaoEntity());
+            }
+            Environment.SetEnvironmentVariable("ServiceUrl", "https://max-homolog.example/ralsaRa/");
+            try
+            {
+                Assert.Contains("Initial Catalog=CLIENTE_HOMOLOG", new BDConn().conn.ConnectionString);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ServiceUrl", null);
+            }
+        }
+
+        [Fact]
         public void ComandoInvalido_ChegaComoSqlException()
         {
             banco.Inserir("INSERT INTO TbAndamProcessual (IdProc, IdExterno, Status) VALUES (901, 55, 'Válido')");
             Assert.Equal(1, dao.VerificarExistenciaAndamentoPastaPublicacao(901, 55));
-            // with IdExterno null the text becomes "IdExterno =  and": the server rejects it and the method answers 0
+            // with IdExterno null no entry matches
             Assert.Equal(0, dao.VerificarExistenciaAndamentoPastaPublicacao(901, null));
             using (var con = new BDConn().conn)
             {

@@ -93,6 +93,8 @@ namespace ralsaRa.Tests
             Assert.Equal(2, Consultar("processo/5001?dtInicio=&dtFim=").ListaCustas.Count);
 
             Assert.Equal("ERROR_PASTA_NAO_ENCONTRADA", Consultar("processo/999999?dtInicio=&dtFim=").Mensagem);
+            // chamada direta, fora de uma requisição WCF: nenhuma conexão fica aberta
+            banco.SemVazarConexao(() => Assert.Equal("Sucesso", dao.GetProcesso("5001").Mensagem));
         }
 
         [Fact]
@@ -105,6 +107,7 @@ namespace ralsaRa.Tests
 
             Assert.Equal(idProc, dao.GetIdProcByCNJ("0005002-22.2024.8.26.0100", 502));
             Assert.Equal(0, dao.GetIdProcByCNJ("0005002-22.2024.8.26.0100", 999));
+            banco.SemVazarConexao(() => Assert.Equal(0, dao.GetIdProcByCNJ(null, 502)));
             Assert.Equal(idProc, dao.GetIdProcByPasta(5002));
             Assert.Equal(new List<string> { "5002" }, dao.GetPastasByDocParte("555.666.777-88"));
             Assert.Equal("0005002-22.2024.8.26.0100", dao.GetNumeroDaPastaByProcesso(idProc));
@@ -128,11 +131,11 @@ namespace ralsaRa.Tests
                 Assert.Equal(0, dao.GetAdvogadoByNome("Dr. Paulo", "12345", "RJ"));
 
                 var processo = new Processo { NumProcesso = "0007001-11.2024.8.26.0100", NumProcessoCNJ = "00070011120248260100", DtDistribuicao = "10/02/2024", DtCadastro = "11/02/2024", Vara = "2ª", ValorCausa = "1500.25", CodMateria = "6", ProcEstrategico = "Sim", IdSistemaTJ = 3 };
-                int idProc = dao.InsereProcesso(processo, codAdv, null, null, null, 601, null, null, 4, null, "ana", 88, "Réu");
+                int idProc = dao.InsereProcesso(processo, codAdv, null, null, null, 601, null, null, 4, null, "ana", 88, "Réu", 12);
                 Assert.True(idProc > 0);
-                Assert.Equal(1500.25, banco.Valor<double>("SELECT VlrCausa FROM TbProcessos WHERE IDProc = @idProc AND Vara = 2 AND CodAdvogado = 71 AND Estrategico = 'Sim' AND PosicaoFC = 'Réu'", new { idProc }));
+                Assert.Equal(1500.25, banco.Valor<double>("SELECT VlrCausa FROM TbProcessos WHERE IDProc = @idProc AND Vara = 2 AND CodAdvogado = 71 AND Estrategico = 'Sim' AND PosicaoFC = 'Réu' AND idnaturezajuridica = 12", new { idProc }));
                 Assert.Equal(idProc, dao.GetIdProcByPasta(idProc));
-                Assert.Equal(-1, dao.InsereProcesso(new Processo { DtDistribuicao = "sem data" }, null, null, null, null, 601, null, null, 4, null, "ana", 88));
+                banco.SemVazarConexao(() => Assert.Equal(-1, dao.InsereProcesso(new Processo { DtDistribuicao = "sem data" }, null, null, null, null, 601, null, null, 4, null, "ana", 88)));
                 Assert.True(dao.AtualizarCodMateria("8", idProc));
                 Assert.False(dao.AtualizarCodMateria("0", idProc));
                 Assert.Equal(8, banco.Valor<int>("SELECT CodMateria FROM TbProcessos WHERE IDProc = @idProc", new { idProc }));

@@ -155,7 +155,11 @@ namespace ralsaRa.Tests
             banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3) VALUES (@idProc, @os, 'peticao.pdf', 'max-docs', '9003/peticao.pdf')", new { idProc, os });
             banco.Inserir("INSERT INTO TbArquivosProcesso (IdProc, IdDiligencia, NomeArquivo, BucketName, NomeArquivoBucketS3) VALUES (@idProc, @os, 'doc.pdf', 'max-docs', '9003/doc.pdf')", new { idProc, os });
 
+            // o portal segue o endereço do próprio serviço, não o da requisição; fora de uma requisição também
             using (ContextoWcf.Requisicao("http://127.0.0.1/homolog/WebJur.svc"))
+                Assert.All(dao.Get_LinkBy_IdIdDiligencia("9003", os.ToString()), l => Assert.StartsWith("https://prod.docportal.example/", l));
+            Environment.SetEnvironmentVariable("ServiceUrl", "http://127.0.0.1/homolog/WebJur.svc");
+            try
             {
                 ProcessosWebJur p = dao.GetProcessosWebJur().Single(x => x.PASTA == "9003");
                 Assert.Equal(int.Parse(os + "3"), p.OS);
@@ -168,6 +172,10 @@ namespace ralsaRa.Tests
                 Assert.Equal(2, p.ARQUIVO_RETORNO);
                 Assert.Equal(2, p.NRDOCS);
                 Assert.All(p.LinkArquivos, l => Assert.StartsWith("https://homolog.docportal.example/", l));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ServiceUrl", null);
             }
             Assert.Equal(2, dao.Get_NRDOCS_ByIdIdDiligencia("9003", os.ToString()));
 

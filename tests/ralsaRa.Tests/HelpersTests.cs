@@ -80,6 +80,33 @@ namespace ralsaRa.Tests
             Assert.False(JwtGenerator.ValidateJwtToken("nao.um.token"));
         }
 
+        // Outra instância do serviço (ou o mesmo depois de reiniciado): outro domínio de aplicação.
+        public class Instancia : MarshalByRefObject
+        {
+            public string Gerar(int idUsuario) => JwtGenerator.GenerateJwtToken(idUsuario);
+            public bool Validar(string token) => JwtGenerator.ValidateJwtToken(token);
+        }
+
+        private static Instancia NovaInstancia()
+        {
+            AppDomain dominio = AppDomain.CreateDomain("instancia-" + Guid.NewGuid(), null, AppDomain.CurrentDomain.SetupInformation);
+            return (Instancia)dominio.CreateInstanceAndUnwrap(typeof(Instancia).Assembly.FullName, typeof(Instancia).FullName);
+        }
+
+        [Fact]
+        public void JwtDeOutraInstancia_ValeComAChaveConfigurada()
+        {
+            Environment.SetEnvironmentVariable("JwtSecretKey", "chave-de-teste-compartilhada-entre-instancias");
+            try
+            {
+                Assert.True(NovaInstancia().Validar(NovaInstancia().Gerar(15)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JwtSecretKey", null);
+            }
+        }
+
         [Fact]
         public void VerifyPasswordHash_ConfereSenha()
         {

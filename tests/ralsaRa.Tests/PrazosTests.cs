@@ -60,6 +60,11 @@ namespace ralsaRa.Tests
             // dois livres (402 e 404): vence a maior capacidade, a primeira da lista
             Advogado(404, 900, 70, 3);
             Assert.Equal(402, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 900, dia, codNucleo: 20));
+            // sem núcleo do chamador: grupo geral do prazo, restrito ao núcleo 20 do processo; 405, livre e de maior capacidade, só atende o núcleo 99
+            banco.Inserir("INSERT INTO tbTipoPrazoGrupo (CodPrazo, CodGrupo, CodCliente, IdNucleo) VALUES (500, 70, 900, NULL)");
+            Advogado(405, 900, 70, 50);
+            banco.Valor<int>("UPDATE tbAdvogadoGrupo SET IdNucleo = 99 WHERE CodAdvogado = 405");
+            Assert.Equal(402, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 900, dia));
             // nenhum advogado atende ao cliente
             Assert.Equal(0, dao.GetCodigoAdvogadoPrazo(idProc, "J", 500, 901, dia, codNucleo: 20));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;
 using System.ServiceModel.Web;
@@ -78,6 +79,14 @@ namespace ralsaRa.Tests
             Assert.Equal("Prazo inválido.", (string)semPrazo["Mensagem"]);
             JToken semTipo = Chamar("CriarSolicitacaoContrato", contrato.Replace("Prestação de Serviços", "Outro"));
             Assert.False((bool)semTipo["Sucesso"]);
+
+            // valor no formato local, com ponto de milhar
+            foreach (var v in new[] { "1.234,56:1234.56", "12.000:12000" })
+            {
+                JToken milhar = Chamar("CriarSolicitacaoContrato", contrato.Replace("1500,50", v.Split(':')[0]));
+                Assert.Equal(double.Parse(v.Split(':')[1], CultureInfo.InvariantCulture), banco.Valor<double>("SELECT Valor FROM TbSolicitacaoContrato WHERE ID_Solicitacao = @id", new { id = int.Parse((string)milhar["IdSolicitacao"]) }));
+            }
+            banco.SemVazarConexao(() => Assert.True((bool)Chamar("CriarSolicitacaoContrato", contrato)["Sucesso"]));
         }
 
         [Fact]
@@ -110,6 +119,8 @@ namespace ralsaRa.Tests
 
             JToken novo = Chamar("SalvarInstrumentoJuridicoContrato", "{\"NContratoSAP\":\"4500039999\",\"FormularioProposta\":\"FP-3\"}");
             Assert.Equal((string)novo["IdSolicitacao"], banco.Valor<int>("SELECT ID_Solicitacao FROM TbSolicitacaoContrato WHERE NumContratoSAP = 4500039999 AND FormularioProposta = 'FP-3'").ToString());
+            banco.SemVazarConexao(() => Chamar("SalvarInstrumentoJuridicoContrato", "{\"NContratoSAP\":\"4500039998\",\"LinkInstrumento\":\"https://docs/3\"}"));
+            banco.SemVazarConexao(() => Chamar("SalvarInstrumentoJuridicoContrato", "{\"IdSolicitacao\":" + id + ",\"LinkInstrumento\":\"https://docs/4\"}"));
         }
 
         [Fact]
@@ -131,6 +142,7 @@ namespace ralsaRa.Tests
             Assert.Equal("Diretoria Financeira", banco.Valor<string>("SELECT SiglaCompleta FROM TbUnidadesDemandantes WHERE Id = @nova AND EstruturaOrganizacional = '3'", new { nova }));
             Assert.Equal(existente.ToString(), (string)r[1]["IdUnidadeDemandanteMAX"]);
             Assert.Equal("NOVA", banco.Valor<string>("SELECT Descricao FROM TbUnidadesDemandantes WHERE Id = @existente", new { existente }));
+            banco.SemVazarConexao(() => Chamar("CadastrarUnidadeDemandante", "[{\"IdUnidadeDemandante\":" + existente + ",\"Sigla\":\"NOVA\"}]"));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Messaging;
@@ -52,6 +53,24 @@ namespace ralsaRa.Tests
         {
             using (var con = Conexao())
                 return con.ExecuteScalar<T>(sql, param);
+        }
+
+        // Connections the stand-in holds open (its side, ESTABLISHED in /proc/net/tcp): a pooled one is reused, a leaked one stays open.
+        public int ConexoesAbertas()
+        {
+            string porta = ":" + int.Parse(Servidor.Split(',')[1]).ToString("X4");
+            return File.ReadAllLines("/proc/net/tcp").Skip(1).Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).Count(c => c[1].EndsWith(porta) && c[3] == "01");
+        }
+
+        // After a first call the pool holds what the call needs: repeating it opens nothing more.
+        public void SemVazarConexao(Action chamada)
+        {
+            SqlConnection.ClearAllPools();
+            chamada();
+            int depoisDaPrimeira = ConexoesAbertas();
+            chamada();
+            chamada();
+            Assert.InRange(ConexoesAbertas(), 0, depoisDaPrimeira);
         }
 
         public static Process Iniciar(string argumentos, int porta)
