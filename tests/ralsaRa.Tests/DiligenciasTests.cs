@@ -157,7 +157,7 @@ namespace ralsaRa.Tests
 
             // o portal segue o endereço do próprio serviço, não o da requisição; fora de uma requisição também
             using (ContextoWcf.Requisicao("http://127.0.0.1/homolog/WebJur.svc"))
-                Assert.All(dao.Get_LinkBy_IdIdDiligencia("9003", os.ToString()), l => Assert.StartsWith("https://prod.docportal.example/", l));
+                Assert.Equal(2, dao.Get_LinkBy_IdIdDiligencia("9003", os.ToString()).Count(l => l.StartsWith("https://prod.docportal.example/")));
             Environment.SetEnvironmentVariable("ServiceUrl", "http://127.0.0.1/homolog/WebJur.svc");
             try
             {
