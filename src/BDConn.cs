@@ -3,8 +3,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Data.EntityClient;
 using System.Collections.Generic;
-using System.Web;
-using System.ServiceModel;
 using Dapper;
 
 namespace ralsaRa.Model

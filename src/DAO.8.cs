@@ -8,7 +8,6 @@ using Amazon;
 using Amazon.S3;
 using Amazon.Runtime;
 using Amazon.S3.Model;
-using System.ServiceModel;
 
 namespace ralsaRa.Model
 {
