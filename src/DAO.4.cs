@@ -88,7 +88,6 @@ namespace ralsaRa.Model
                     }
 
                     //SQL utilizado para fórmula da ABA DE DISTRIBUIÇÃO
-                    var testeSql = new BDConn();
                     sqlContarPrazoAdv = @"select distinct 
                             tbAdvogados.CodAdvogado,
                             (	select isnull(sum(ptp.Peso),1) from tbPrazos pra (nolock)

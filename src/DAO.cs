@@ -158,7 +158,7 @@ namespace ralsaRa.Model
                         int codUsuario = GetCodUsuarioByLogin(user);
 
 
-                        AtualizaJustificativaPrazoByCodPrazo(Convert.ToInt32(idPrazo), DateTime.Now, NumeroDaPastaByProcesso + " - " + dadosGeracao.NomeArquivo, dadosGeracao.IdTipoJustificativa);
+                        AtualizaJustificativaPrazoByCodPrazo(idPrazo, DateTime.Now, NumeroDaPastaByProcesso + " - " + dadosGeracao.NomeArquivo, dadosGeracao.IdTipoJustificativa);
 
                         int idJustificativaExiste = VerificaJustificativaLancada(idConduta);
 
