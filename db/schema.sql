@@ -3,7 +3,7 @@
 -- Loaded by the SQL Server stand-in (stubs/sqlserver) into SQLite.
 
 -- TbAcoes  (also: tbAcoes, tbacoes, [dbo].[TbAcoes])
--- used by: DAO.3.cs GetTipoAcaoGeraPrazoPublicacao, IdentificaGrupo, GetEnviaPrazoAdvTipoNucleoByCodAcao; DAO.4.cs ListaAdvogados,
+-- used by: DAO.Publicacoes.cs GetTipoAcaoGeraPrazoPublicacao, IdentificaGrupo, GetEnviaPrazoAdvTipoNucleoByCodAcao; DAO.PrazosEAcoes.cs ListaAdvogados,
 --    GetByCodTipoPublicacao, GetAcaoByID, GetAcaoByDescricao, ChecaReincidencia; DAO.10.cs GetAllByCodClienteAndPosicaoEscritorio; DAO.11.cs
 --    GetAllPermissaoPrazoProcesso, GetPrazosAuxiliaresByPrazo, GetDiasByIdAcao
 CREATE TABLE TbAcoes (
@@ -45,7 +45,7 @@ CREATE TABLE TbAcoesNaturezaJuridica (
 );
 
 -- tbAdvogadoGrupo
--- used by: DAO.3.cs getIdentificaCodNucleoAdv; DAO.4.cs ListaAdvogados
+-- used by: DAO.Publicacoes.cs getIdentificaCodNucleoAdv; DAO.PrazosEAcoes.cs ListaAdvogados
 CREATE TABLE tbAdvogadoGrupo (
     CodAdvogado int,
     CodGrupo    int,
@@ -54,7 +54,7 @@ CREATE TABLE tbAdvogadoGrupo (
 );
 
 -- tbAdvogados  (also: tbadvogados, TbAdvogados)
--- used by: DAO.2.cs GetProcesso; DAO.3.cs getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv; DAO.4.cs ListaAdvogados; DAO.5.cs
+-- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.5.cs
 --    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs GetAdvogadoByNome; DAO.11.cs ObterTodosResponsaveis, GetAdvByLogin
 CREATE TABLE tbAdvogados (
     CodAdvogado  int,
@@ -69,7 +69,7 @@ CREATE TABLE tbAdvogados (
 );
 
 -- TbAdvogadosClientes
--- used by: DAO.4.cs ListaAdvogados
+-- used by: DAO.PrazosEAcoes.cs ListaAdvogados
 CREATE TABLE TbAdvogadosClientes (
     Id          int,
     CodAdvogado int,
@@ -77,7 +77,7 @@ CREATE TABLE TbAdvogadosClientes (
 );
 
 -- TbAdvogadosMaterias
--- used by: DAO.4.cs ListaAdvogados
+-- used by: DAO.PrazosEAcoes.cs ListaAdvogados
 CREATE TABLE TbAdvogadosMaterias (
     IdAdvogadosClientes int,
     IdMateria           int,
@@ -85,7 +85,7 @@ CREATE TABLE TbAdvogadosMaterias (
 );
 
 -- TbAdvogadosUFs
--- used by: DAO.4.cs ListaAdvogados
+-- used by: DAO.PrazosEAcoes.cs ListaAdvogados
 CREATE TABLE TbAdvogadosUFs (
     CodAdvogado int,
     IdEstado    int,
@@ -118,8 +118,8 @@ CREATE TABLE TbAndamentoContrato (
 
 -- TbAndamProcessual  (also: tbAndamProcessual, [dbo].[TbAndamProcessual], dbo.TbAndamProcessual)
 -- used by: DAO.cs InsereAndamentosProcesso, VerificaAndamentoLancada, VerificaAndamentoLancadaNoProcessoByCodAndamentoAndIdproc,
---    VerificarExistenciaAndamentoPasta, VerificarExistenciaAndamentoPastaPublicacao; DAO.2.cs GetListaAndamentosProcesso; DAO.3.cs
---    VerificaAndamentoDataPublicacao; DAO.4.cs InsereAndamento, InvalidaAndamento; DAO.5.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.10.cs
+--    VerificarExistenciaAndamentoPasta, VerificarExistenciaAndamentoPastaPublicacao; DAO.Processo.cs GetListaAndamentosProcesso; DAO.Publicacoes.cs
+--    VerificaAndamentoDataPublicacao; DAO.PrazosEAcoes.cs InsereAndamento, InvalidaAndamento; DAO.5.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.10.cs
 --    CancelarLiberacaoAutomaticaAndamentoAtos
 CREATE TABLE TbAndamProcessual (
     ID                                              int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereAndamentosProcesso / InsereAndamento
@@ -193,14 +193,14 @@ CREATE TABLE tbCidades (
 );
 
 -- tbclassificacao
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbclassificacao (
     CodClassificacao  int,
     DescClassificacao nvarchar(255)
 );
 
 -- TbClientes  (also: tbClientes, tbclientes)
--- used by: DAO.2.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE TbClientes (
     IdCliente                  int,
     Nome                       nvarchar(255),
@@ -243,7 +243,7 @@ CREATE TABLE TbCobrancasCobMais (
 );
 
 -- tbComarcas  (also: tbcomarcas, TbComarcas)
--- used by: DAO.2.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso;
+-- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso;
 --    DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbComarcas (
     IdComarca   int,
@@ -252,7 +252,7 @@ CREATE TABLE tbComarcas (
 );
 
 -- tbCorrespondentes  (also: tbcorrespondentes, TbCorrespondentes)
--- used by: DAO.2.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur
+-- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur
 CREATE TABLE tbCorrespondentes (
     CodCorrespondente  smallint,                 -- Correspondentes.CodCorrespondente is short
     NomeCorrespondente nvarchar(255),
@@ -265,7 +265,7 @@ CREATE TABLE tbCorrespondentes (
 );
 
 -- TbCustasProcessuais  (also: tbCustasProcessuais, TbcustasProcessuais, [dbo].[TbCustasProcessuais])
--- used by: DAO.2.cs GetListaCustasProcesso; DAO.5.cs InsereCustaProcessualFaturamentoCobMais, InsereCustaProcessual; DAO.6.cs AprovarCusta; DAO.8.cs
+-- used by: DAO.Processo.cs GetListaCustasProcesso; DAO.5.cs InsereCustaProcessualFaturamentoCobMais, InsereCustaProcessual; DAO.6.cs AprovarCusta; DAO.8.cs
 --    GetCustasByIdDiligenciaByIdProc
 CREATE TABLE TbCustasProcessuais (
     ID                   int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereCustaProcessual*
@@ -312,7 +312,7 @@ CREATE TABLE TbCustasProcessuais (
 );
 
 -- TbDespesas  (also: tbDespesas, tbdespesas)
--- used by: DAO.cs GetCodCorrespondenteByProcesso; DAO.2.cs GetDadosDiligencia; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs
+-- used by: DAO.cs GetCodCorrespondenteByProcesso; DAO.Processo.cs GetDadosDiligencia; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs
 --    GetProcessosWebJur, GetDiligenciaByID, GetDiligenciaBiOS_PastaWebJur
 CREATE TABLE TbDespesas (
     IdDespesa         int,
@@ -395,7 +395,7 @@ CREATE TABLE tbDocumentosFluxoProcesso (
 );
 
 -- TbEncerramentos
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE TbEncerramentos (
     CodEncerramento  int,
     DescEncerramento nvarchar(255)
@@ -433,14 +433,14 @@ CREATE TABLE tbEstruturaOrganizacional (
 );
 
 -- tbfasescobranca
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbfasescobranca (
     CodFase int,
     Fase    nvarchar(255)
 );
 
 -- TbFasesProc
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE TbFasesProc (
     CodFaseProc  int,
     DescFaseProc nvarchar(255)
@@ -457,14 +457,14 @@ CREATE TABLE TbFeriadoNacional (
 );
 
 -- tbfiliais
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbfiliais (
     IdFilial int,
     Nome     nvarchar(255)
 );
 
 -- TbGrupoIP
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE TbGrupoIP (
     CodGrupoIP   int,
     LetraGrupoIp nvarchar(255),
@@ -472,7 +472,7 @@ CREATE TABLE TbGrupoIP (
 );
 
 -- tbGrupoPrazo
--- used by: DAO.3.cs IdentificaGrupo
+-- used by: DAO.Publicacoes.cs IdentificaGrupo
 CREATE TABLE tbGrupoPrazo (
     CodGrupo  int,
     DescGrupo nvarchar(255)
@@ -609,7 +609,7 @@ CREATE TABLE tbItensSolicitacoesCadastro (
 );
 
 -- tbJurisdicao  (also: tbjurisdicao)
--- used by: DAO.2.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
+-- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
 CREATE TABLE tbJurisdicao (
     CodJurisdicao  int,
     DescJurisdicao nvarchar(255),
@@ -710,7 +710,7 @@ CREATE TABLE tbLogsProcessosDisponibilizadosAPI (
 );
 
 -- tbMotivoBloqueioCR
--- used by: DAO.2.cs GetListaCustasProcesso
+-- used by: DAO.Processo.cs GetListaCustasProcesso
 CREATE TABLE tbMotivoBloqueioCR (
     Id         int,
     DescMotivo nvarchar(255)
@@ -745,14 +745,14 @@ CREATE TABLE TbOcorrenciasCobrancasCobMais (
 );
 
 -- tbParametro
--- used by: DAO.2.cs GetDadosDiligencia; DAO.10.cs GetParametroByDesc
+-- used by: DAO.Processo.cs GetDadosDiligencia; DAO.10.cs GetParametroByDesc
 CREATE TABLE tbParametro (
     DescParametro  nvarchar(255),
     ValorParametro nvarchar(255)             -- read as string and via ExecuteScalar<int> (numeric text)
 );
 
 -- tbParteContraria  (also: [dbo].[tbParteContraria])
--- used by: DAO.2.cs GetListaPartesProcesso; dao.7.cs InsereParteContraria, GetParteContrariaByNomeAndDoc
+-- used by: DAO.Processo.cs GetListaPartesProcesso; dao.7.cs InsereParteContraria, GetParteContrariaByNomeAndDoc
 CREATE TABLE tbParteContraria (
     CodParteContraria  int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereParteContraria
     DescParteContraria nvarchar(255),
@@ -762,7 +762,7 @@ CREATE TABLE tbParteContraria (
 );
 
 -- tbPartes  (also: tbpartes, TbPartes, [dbo].[tbPartes])
--- used by: DAO.2.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs InsereParte,
+-- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs InsereParte,
 --    GetParteByNomeAndDoc, GetParteByIdParte, GetParteClienteByNome; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbPartes (
     IdParte        int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereParte
@@ -787,7 +787,7 @@ CREATE TABLE tbPartes (
 );
 
 -- tbPartesProcessos  (also: tbpartesprocessos, TbPartesProcessos, [dbo].[tbPartesProcessos])
--- used by: DAO.2.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs
+-- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs
 --    InserePartesProcesso, GetParteClienteByNome; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbPartesProcessos (
     Id                      int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name: SCOPE_IDENTITY() in InserePartesProcesso, key column never named
@@ -804,15 +804,15 @@ CREATE TABLE tbPartesProcessos (
 );
 
 -- tbPesoTipoPrazo  (also: tbpesotipoprazo)
--- used by: DAO.3.cs GetPesoTipoPrazo, IdentificaGrupo; DAO.4.cs ListaAdvogados; DAO.11.cs GetPesoTipoPrazoByID
+-- used by: DAO.Publicacoes.cs GetPesoTipoPrazo, IdentificaGrupo; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.11.cs GetPesoTipoPrazoByID
 CREATE TABLE tbPesoTipoPrazo (
     Id   int,
     Peso int                       -- Convert.ToInt32 / Query<int>
 );
 
 -- TbPrazos  (also: tbPrazos, dbo.TbPrazos)
--- used by: DAO.cs ConcluiPrazo, AtualizaJustificativaPrazoByCodPrazo, VerificarExistenciaPrazoPeloIdExterno; DAO.2.cs GetListaPrazosProcesso; DAO.3.cs
---    GetQtdPrazosProcessoPublicacao; DAO.4.cs ListaAdvogados, VerificarPrazoProcesso, InserePrazo; DAO.5.cs GetCodPai; DAO.8.cs GetProcessosWebJur;
+-- used by: DAO.cs ConcluiPrazo, AtualizaJustificativaPrazoByCodPrazo, VerificarExistenciaPrazoPeloIdExterno; DAO.Processo.cs GetListaPrazosProcesso; DAO.Publicacoes.cs
+--    GetQtdPrazosProcessoPublicacao; DAO.PrazosEAcoes.cs ListaAdvogados, VerificarPrazoProcesso, InserePrazo; DAO.5.cs GetCodPai; DAO.8.cs GetProcessosWebJur;
 --    DAO.11.cs ObterCodAdvPeloPrazo, InserirPrazo
 CREATE TABLE TbPrazos (
     ID                int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InserePrazo / InserirPrazo
@@ -852,8 +852,8 @@ CREATE TABLE TbPrazos (
 );
 
 -- TbProcessos  (also: tbProcessos, tbprocessos, [dbo].[TbProcessos])
--- used by: DAO.cs GetAlteracoesFases, GetNumeroDaPastaByProcesso, GetCodCorrespondenteByProcesso; DAO.2.cs GetProcesso, GetIdProcByCNJ,
---    GetPastasByDocParte, GetListaPartesProcesso; DAO.3.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, getIdentificaCodNucleoAdvP,
+-- used by: DAO.cs GetAlteracoesFases, GetNumeroDaPastaByProcesso, GetCodCorrespondenteByProcesso; DAO.Processo.cs GetProcesso, GetIdProcByCNJ,
+--    GetPastasByDocParte, GetListaPartesProcesso; DAO.Publicacoes.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, getIdentificaCodNucleoAdvP,
 --    getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID, GetIdProcByPasta; dao.7.cs
 --    InsereProcesso; DAO.8.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia, Get_NRDOCS_ByIdIdDiligencia, GetDiligenciaByID,
 --    GetDiligenciaBiOS_PastaWebJur, AtualizarStatusDiligenciaWebJur; DAO.9.cs GetCodEstadoByProcesso; DAO.10.cs AtualizarCodMateria,
@@ -975,7 +975,7 @@ CREATE TABLE TbPublicacaoResponsaveis (
 );
 
 -- tbPublicacaoWS  (also: TbPublicacaoWs)
--- used by: DAO.3.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, VerificaClassificacaoPublicacao; DAO.4.cs
+-- used by: DAO.Publicacoes.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, VerificaClassificacaoPublicacao; DAO.PrazosEAcoes.cs
 --    ClassificaPublicacaoByConteudoLIA; DAO.10.cs ObterPublicacaoIncidentalPeloCodIntegracao, InserePublicacaoIncidental, GetPublicacoesNaoDistribuidas;
 --    DAO.11.cs ObterTodosResponsaveis, AtualizaIdAdvogadoResponsavelEmLote, AtualizaPublicacaoIdAndamento
 CREATE TABLE tbPublicacaoWS (
@@ -1022,14 +1022,14 @@ CREATE TABLE TbPubResponsaveisNucleos (
 );
 
 -- tbRatingProcesso
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbRatingProcesso (
     Id          int,
     LetraRating nvarchar(255)
 );
 
 -- TbResumosAndamentos
--- used by: DAO.2.cs GetListaAndamentosProcesso; DAO.4.cs GetResumoAndamentoGeraAndamentoPublicacao, RequerComprovanteByCodTipoAndamento
+-- used by: DAO.Processo.cs GetListaAndamentosProcesso; DAO.PrazosEAcoes.cs GetResumoAndamentoGeraAndamentoPublicacao, RequerComprovanteByCodTipoAndamento
 CREATE TABLE TbResumosAndamentos (
     CodResumo               int,
     Descricao               nvarchar(255),
@@ -1091,14 +1091,14 @@ CREATE TABLE TbTipo_solicitacao (
 );
 
 -- tbTipoCitacao
--- used by: DAO.2.cs GetProcesso; DAO.11.cs GetIdCitacaoByCitacao
+-- used by: DAO.Processo.cs GetProcesso; DAO.11.cs GetIdCitacaoByCitacao
 CREATE TABLE tbTipoCitacao (
     CodCitacao  int,
     DescCitacao nvarchar(255)
 );
 
 -- tbtipocontrato
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbtipocontrato (
     Id        int,
     Descricao nvarchar(255)
@@ -1120,7 +1120,7 @@ CREATE TABLE tbTipoJustificativa (
 );
 
 -- tbTipoNucleo  (also: tbtiponucleo)
--- used by: DAO.2.cs GetProcesso; DAO.3.cs GetPublicacaoById, getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.5.cs
+-- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs GetPublicacaoById, getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.5.cs
 --    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterPastaPeloNumProcesso; DAO.11.cs ObterTodosResponsaveis
 CREATE TABLE tbTipoNucleo (
     Id                   int,
@@ -1130,14 +1130,14 @@ CREATE TABLE tbTipoNucleo (
 );
 
 -- tbTipoPenhora
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE tbTipoPenhora (
     CodPenhora  int,
     DescPenhora nvarchar(255)
 );
 
 -- TbTipoPrazo  (also: tbTipoPrazo)
--- used by: DAO.2.cs GetListaPrazosProcesso; DAO.3.cs GetPesoTipoPrazo
+-- used by: DAO.Processo.cs GetListaPrazosProcesso; DAO.Publicacoes.cs GetPesoTipoPrazo
 CREATE TABLE TbTipoPrazo (
     CodTipoPrazo  int,
     DescTipoPrazo nvarchar(255),
@@ -1145,7 +1145,7 @@ CREATE TABLE TbTipoPrazo (
 );
 
 -- tbTipoPrazoGrupo
--- used by: DAO.3.cs IdentificaGrupo, getIdentificaCodNucleoAdv, ObterGrupoPrazo, ObterGrupoPrazoSemNucleo
+-- used by: DAO.Publicacoes.cs IdentificaGrupo, getIdentificaCodNucleoAdv, ObterGrupoPrazo, ObterGrupoPrazoSemNucleo
 CREATE TABLE tbTipoPrazoGrupo (
     Id         int,
     CodGrupo   int,
@@ -1155,7 +1155,7 @@ CREATE TABLE tbTipoPrazoGrupo (
 );
 
 -- tbTipoPrazoGrupoInativos
--- used by: DAO.3.cs ObterGrupoPrazo, ObterGrupoPrazoSemNucleo
+-- used by: DAO.Publicacoes.cs ObterGrupoPrazo, ObterGrupoPrazoSemNucleo
 CREATE TABLE tbTipoPrazoGrupoInativos (
     CodGrupo   int,
     CodPrazo   int,
@@ -1178,14 +1178,14 @@ CREATE TABLE tbTipoPrazoNucleosVinculados (
 );
 
 -- tbTipoProcesso
--- used by: DAO.2.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
+-- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
 CREATE TABLE tbTipoProcesso (
     IdTipoProcesso int,
     TipoProcesso   nvarchar(255)
 );
 
 -- TbTipoPublicacao
--- used by: DAO.3.cs GetTipoPublicacaoByDescricao
+-- used by: DAO.Publicacoes.cs GetTipoPublicacaoByDescricao
 CREATE TABLE TbTipoPublicacao (
     CodTipoPublicacao  int,
     DescTipoPublicacao nvarchar(255),
@@ -1194,7 +1194,7 @@ CREATE TABLE TbTipoPublicacao (
 );
 
 -- tbTipoPublicacaoAcoes
--- used by: DAO.4.cs GetByCodTipoPublicacao
+-- used by: DAO.PrazosEAcoes.cs GetByCodTipoPublicacao
 CREATE TABLE tbTipoPublicacaoAcoes (
     ID                int,
     CodAcao           int,
@@ -1202,7 +1202,7 @@ CREATE TABLE tbTipoPublicacaoAcoes (
 );
 
 -- TbTipoSegmento
--- used by: DAO.2.cs GetProcesso
+-- used by: DAO.Processo.cs GetProcesso
 CREATE TABLE TbTipoSegmento (
     Id           int,
     TipoSegmento nvarchar(255)
