@@ -354,7 +354,7 @@ namespace ralsaRa.Model
 
         public bool VerificaAndamentoDataPublicacao(int IdProc, int IdPublicacao)
         {
-            bool flagInsereAndamento = false;
+            bool andamentoLancado = false;
 
             try
             {
@@ -373,7 +373,7 @@ namespace ralsaRa.Model
 
                     if (reader.HasRows == true)
                     {
-                        flagInsereAndamento = true;
+                        andamentoLancado = true;
                     }
 
                     reader.Close();
@@ -383,21 +383,21 @@ namespace ralsaRa.Model
                 }
                 catch (Exception)
                 {
-                    flagInsereAndamento = false;
+                    andamentoLancado = false;
                     conexao.conn.Close();
                 }
             }
             catch (Exception)
             {
-                flagInsereAndamento = false;
+                andamentoLancado = false;
             }
 
-            return flagInsereAndamento;
+            return andamentoLancado;
         }
 
         public bool VerificaClassificacaoPublicacao(int IdPublicacao)
         {
-            bool flagInsereAndamento = false;
+            bool publicacaoClassificada = false;
 
             try
             {
@@ -415,7 +415,7 @@ namespace ralsaRa.Model
 
                     if (reader.HasRows == true)
                     {
-                        flagInsereAndamento = true;
+                        publicacaoClassificada = true;
                     }
 
                     reader.Close();
@@ -425,16 +425,16 @@ namespace ralsaRa.Model
                 }
                 catch (Exception)
                 {
-                    flagInsereAndamento = false;
+                    publicacaoClassificada = false;
                     conexao.conn.Close();
                 }
             }
             catch (Exception)
             {
-                flagInsereAndamento = false;
+                publicacaoClassificada = false;
             }
 
-            return flagInsereAndamento;
+            return publicacaoClassificada;
         }
 
 
