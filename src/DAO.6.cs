@@ -147,7 +147,7 @@ namespace ralsaRa.Model
 
                     return Convert.ToInt32(conn.ExecuteScalar(string.Format(@"INSERT INTO dbo.tbLogsCadastrosAPI (Pasta, CNJ, TipoTransacao, DtLog, MotivoErro, JsonRequisicao, Status)
                         VALUES({0}, @cnj, @tipoTransacao, '{1}', @motivoErro, @jsonRequisicao, {2})
-                        SELECT SCOPE_IDENTITY()", pasta, Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss"), Fn.toStringSQL(status)),
+                        SELECT SCOPE_IDENTITY()", pasta, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), Fn.toStringSQL(status)),
                         new { cnj = cnj ?? "", tipoTransacao = tipoTransacao ?? "", motivoErro = motivoErro ?? "", jsonRequisicao = jsonRequisicao ?? "" }));
                 }
             }
@@ -172,7 +172,7 @@ namespace ralsaRa.Model
 
                     return Convert.ToInt32(conn.ExecuteScalar(string.Format(@"INSERT INTO dbo. tbLogsDiligenciaWebJurAPI (Pasta, IdDiligencia, TipoTransacao, DtLog, DescLog, MotivoErro, JsonRequisicao, Status)
                         VALUES({0}, '{1}', @tipoTransacao, '{2}', @DescLog,  @motivoErro, @jsonRequisicao, {3})
-                        SELECT SCOPE_IDENTITY()", pasta , IdDiligencia , Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss"), Fn.toStringSQL(status)),
+                        SELECT SCOPE_IDENTITY()", pasta , IdDiligencia , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), Fn.toStringSQL(status)),
                         new { tipoTransacao = tipoTransacao ?? "", DescLog = DescLog ?? "", motivoErro = motivoErro ?? "", jsonRequisicao = jsonRequisicao ?? "" }));
                 }
 
@@ -188,7 +188,6 @@ namespace ralsaRa.Model
         {
             try
             {
-                funcoes Fn = new funcoes();
 
                 BDConn bd;
                 bd = new BDConn();
@@ -202,7 +201,7 @@ namespace ralsaRa.Model
 							  DtEnviarPortal = '{0}',
 							  IdUserEnviarPortal = {1}
 					    where IdDiligencia = {2}
-                        and Pasta = {3}", Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss"), user, IdDiligencia, pasta));
+                        and Pasta = {3}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), user, IdDiligencia, pasta));
                 }
 
 
@@ -229,7 +228,7 @@ namespace ralsaRa.Model
                     bd.Dispose();
 
                      return Convert.ToInt32(conn.ExecuteScalar("INSERT INTO dbo.tbLogsDiligenciaDisponibilizadaWebJurAPI (TipoTransacao, DtLog, DescLog, Motivo, JsonRequisicao, Status)" +
-                        "VALUES(@tipoTransacao, '" + Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
+                        "VALUES(@tipoTransacao, '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
                         @"
                         SELECT SCOPE_IDENTITY()",
                         new { tipoTransacao = tipoTransacao ?? "", DescLog = DescLog ?? "", motivoErro = motivoErro ?? "", jsonRequisicao = jsonRequisicao ?? "" }));
@@ -257,7 +256,7 @@ namespace ralsaRa.Model
                     bd.Dispose();
 
                     return Convert.ToInt32(conn.ExecuteScalar("INSERT INTO dbo.tbLogsProcessosDisponibilizadosAPI (TipoTransacao, DtLog, DescLog, Motivo, JsonRequisicao, Status)" +
-                       "VALUES(@tipoTransacao, '" + Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
+                       "VALUES(@tipoTransacao, '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
                         @"
                         SELECT SCOPE_IDENTITY()",
                         new { tipoTransacao = tipoTransacao ?? "", DescLog = DescLog ?? "", motivoErro = motivoErro ?? "", jsonRequisicao = jsonRequisicao ?? "" }));
@@ -285,7 +284,7 @@ namespace ralsaRa.Model
                     bd.Dispose();
 
                     return Convert.ToInt32(conn.ExecuteScalar("INSERT INTO dbo.tbLogsProcessosDiariosAPI (TipoTransacao, DtLog, DescLog, Motivo, JsonRequisicao, Status)" +
-                        "VALUES(@tipoTransacao, '" + Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
+                        "VALUES(@tipoTransacao, '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', @DescLog,  @motivoErro, @jsonRequisicao, " + Fn.toStringSQL(status) + ")" +
                        @"
                         SELECT SCOPE_IDENTITY()",
                         new { tipoTransacao = tipoTransacao ?? "", DescLog = DescLog ?? "", motivoErro = motivoErro ?? "", jsonRequisicao = jsonRequisicao ?? "" }));
@@ -370,7 +369,6 @@ namespace ralsaRa.Model
                 BDConn bd;
                 bd = new BDConn(new BDConn().CriarConexaoEntity());
 
-                funcoes Fn = new funcoes();
 
                 try
                 {
@@ -432,7 +430,6 @@ namespace ralsaRa.Model
                 BDConn bd;
                 bd = new BDConn(new BDConn().CriarConexaoEntity());
 
-                funcoes Fn = new funcoes();
 
                 try
                 {
