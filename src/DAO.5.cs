@@ -235,46 +235,46 @@ namespace ralsaRa.Model
                     sql.Append(string.Format(@"select d.ID, d.IdDiligencia, d.IdTipoDoctoDiligencia, t.Descricao as DescTipoDocumento, t.Reincidencia as Reincidencia 
                             from tbDoctoDiligencia d inner join tbTipoDoctoDiligencia t on d.IdTipoDoctoDiligencia = t.ID where IdDiligencia = {0}", idDiligencia));
 
-                    SqlCommand deriEventos = new SqlCommand(sql.ToString(), bd.conn);
-                    SqlDataReader rdrEventos = deriEventos.ExecuteReader();
+                    SqlCommand cmdDoctos = new SqlCommand(sql.ToString(), bd.conn);
+                    SqlDataReader rdrDoctos = cmdDoctos.ExecuteReader();
 
-                    if (rdrEventos.HasRows)
+                    if (rdrDoctos.HasRows)
                     {
-                        while (rdrEventos.Read())
+                        while (rdrDoctos.Read())
                         {
                             DoctoDiligencias doc = new DoctoDiligencias();
 
-                            if (DBNull.Value != rdrEventos["ID"])
+                            if (DBNull.Value != rdrDoctos["ID"])
                             {
-                                doc.ID = (int)rdrEventos["ID"];
+                                doc.ID = (int)rdrDoctos["ID"];
                             }
 
-                            if (DBNull.Value != rdrEventos["IdDiligencia"])
+                            if (DBNull.Value != rdrDoctos["IdDiligencia"])
                             {
-                                doc.IdDiligencia = (int)rdrEventos["IdDiligencia"];
+                                doc.IdDiligencia = (int)rdrDoctos["IdDiligencia"];
                             }
 
-                            if (DBNull.Value != rdrEventos["IdTipoDoctoDiligencia"])
+                            if (DBNull.Value != rdrDoctos["IdTipoDoctoDiligencia"])
                             {
-                                doc.IdTipoDoctoDiligencia = (int)rdrEventos["IdTipoDoctoDiligencia"];
+                                doc.IdTipoDoctoDiligencia = (int)rdrDoctos["IdTipoDoctoDiligencia"];
                             }
 
-                            if (DBNull.Value != rdrEventos["DescTipoDocumento"])
+                            if (DBNull.Value != rdrDoctos["DescTipoDocumento"])
                             {
-                                doc.DescTipoDocumento = (string)rdrEventos["DescTipoDocumento"];
+                                doc.DescTipoDocumento = (string)rdrDoctos["DescTipoDocumento"];
                             }
 
-                            if (DBNull.Value != rdrEventos["Reincidencia"])
+                            if (DBNull.Value != rdrDoctos["Reincidencia"])
                             {
-                                doc.Reincidencia = (bool)rdrEventos["Reincidencia"];
+                                doc.Reincidencia = (bool)rdrDoctos["Reincidencia"];
                             }
 
                             lstDoctos.Add(doc);
                         }
                     }
 
-                    rdrEventos.Close();
-                    deriEventos.Dispose();
+                    rdrDoctos.Close();
+                    cmdDoctos.Dispose();
                     bd.conn.Close();
                     return lstDoctos;
                 }
@@ -430,7 +430,6 @@ namespace ralsaRa.Model
             {
 
                 string strData = DateTime.Now.ToString("yyyy-MM-dd");
-                funcoes f = new funcoes();
 
                 var bd = new BDConn();
                 using (SqlConnection sqlConn = new SqlConnection(bd.conn.ConnectionString))
@@ -468,7 +467,6 @@ namespace ralsaRa.Model
             {
 
                 string strData = DateTime.Now.ToString("yyyy-MM-dd");
-                funcoes f = new funcoes();
 
                 var bd = new BDConn();
                 using (SqlConnection sqlConn = new SqlConnection(bd.conn.ConnectionString))
