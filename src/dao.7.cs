@@ -16,11 +16,11 @@ namespace ralsaRa.Model
             int? idTipoProcesso, string userCadastro, int? codSolicitacao, string poloEscritorio = "", int? codNaturezaJuridica = null)
         {
             int ret = 0;
-            bool reiniciarTentativa = false;
+            bool sair = false;
             int contTry = 0;
             do
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
 
                 try
                 {
@@ -28,17 +28,17 @@ namespace ralsaRa.Model
 
                     try
                     {
-                        doados.conn.Open();
+                        conexao.conn.Open();
                     }
                     catch
                     {
-                        SqlConnection.ClearPool(doados.conn);
-                        doados.conn.Close();
-                        doados.conn.Open();
+                        SqlConnection.ClearPool(conexao.conn);
+                        conexao.conn.Close();
+                        conexao.conn.Open();
                     }
 
                     using (SqlCommand cmdTarefa = new SqlCommand($@"INSERT INTO [dbo].[TbProcessos] (ResumoProcesso, CodAdvogado, CodCitacao, CodCorrespondente, CodJurisdicao, CodTipoSegmento, ControleCliente, DtAjuizamento, DtCadastro, DtTerceirizacao, Estrategico, IdCliente, IdComarca, IdMotEstrategico, IdNucleo, IdTipoProcesso, NumProcesso,NumProcessoCNJ, NumProcessoNovo, Obs, ProcEletronico, Status, UserCadastro, Vara, VlrCausa, CodSolicitacao,CodMateria,IdSistemaTJ, PosicaoFC, idnaturezajuridica, DtCitacao, IdExterno)
-                                                VALUES (@ResumoProcesso, @CodAdvogado, @CodCitacao, @CodCorrespondente, @CodJurisdicao, @CodTipoSegmento, @ControleCliente, @DtAjuizamento, @DtCadastro, @DtTerceirizacao, @Estrategico, @IdCliente, @IdComarca, @IdMotEstrategico, @IdNucleo, @IdTipoProcesso, @NumProcesso,@NumProcessoCNJ, @NumProcessoNovo, @Obs, @ProcEletronico, @Status, @UserCadastro, @Vara, @VlrCausa, @CodSolicitacao,@CodMateria,@IdSistemaTJ,@Polo,@idnaturezajuridica,@DtCitacao,@IdExterno) SELECT SCOPE_IDENTITY()", doados.conn))
+                                                VALUES (@ResumoProcesso, @CodAdvogado, @CodCitacao, @CodCorrespondente, @CodJurisdicao, @CodTipoSegmento, @ControleCliente, @DtAjuizamento, @DtCadastro, @DtTerceirizacao, @Estrategico, @IdCliente, @IdComarca, @IdMotEstrategico, @IdNucleo, @IdTipoProcesso, @NumProcesso,@NumProcessoCNJ, @NumProcessoNovo, @Obs, @ProcEletronico, @Status, @UserCadastro, @Vara, @VlrCausa, @CodSolicitacao,@CodMateria,@IdSistemaTJ,@Polo,@idnaturezajuridica,@DtCitacao,@IdExterno) SELECT SCOPE_IDENTITY()", conexao.conn))
                     {
                         cmdTarefa.Parameters.Add(new SqlParameter("@Citacao", novoProcesso.Citacao));
                         cmdTarefa.Parameters.Add(new SqlParameter("@ResumoProcesso", novoProcesso.ResumoProcesso));
@@ -90,22 +90,22 @@ namespace ralsaRa.Model
                             }
                         }
 
-                        cmdTarefa.CommandTimeout = 420;
+                        cmdTarefa.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                         ret = Convert.ToInt32(cmdTarefa.ExecuteScalar());
                     }
 
-                    SqlConnection.ClearPool(doados.conn);
-                    doados.conn.Close();
-                    reiniciarTentativa = true;
+                    SqlConnection.ClearPool(conexao.conn);
+                    conexao.conn.Close();
+                    sair = true;
                 }
 
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                     contTry += 1;
                     if (contTry == 10)
                     {
-                        reiniciarTentativa = true;
+                        sair = true;
                         try
                         {
                             DateTime dtHoje = DateTime.Now;
@@ -116,7 +116,7 @@ namespace ralsaRa.Model
                             string diretorioArq = @"~/Content/LogsPayLoad/" + dtHoje.ToString("dd-MM-yyyy") + "/erro_cadastro_processo/detalheErro.txt";
                             if (!System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath(diretorioArq)))
                                 System.IO.File.Create(System.Web.HttpContext.Current.Server.MapPath(diretorioArq)).Dispose();
-                            string textoErro = "Ex:" + ex.ToString() + ". Messagem:" + (ex.Message != null ? ex.Message.ToString() : "Não informado");
+                            string textoErro = "Ex:" + ex.ToString() + ". Messagem:" + (ex.Message != null ? ex.Message : "Não informado");
                             System.IO.File.WriteAllText(System.Web.HttpContext.Current.Server.MapPath(diretorioArq), textoErro);
                         }
                         catch { }
@@ -124,7 +124,7 @@ namespace ralsaRa.Model
                     }
                 }
 
-            } while (!reiniciarTentativa);
+            } while (!sair);
 
             return ret;
         }
@@ -132,23 +132,22 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
-            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+            BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                funcoes fn = new funcoes();
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
                 }
                 catch
                 {
-                    SqlConnection.ClearPool(doados.conn);
-                    doados.conn.Close();
-                    doados.conn.Open();
+                    SqlConnection.ClearPool(conexao.conn);
+                    conexao.conn.Close();
+                    conexao.conn.Open();
                 }
 
                 using (SqlCommand cmdTarefa = new SqlCommand(@"INSERT INTO [dbo].[tbPartesProcessos] (IdProc, IdParte, Status, Cliente, CodParteContraria,ParteContrariaPrincipal)
-                                    VALUES (@IdProc, @IdParte, @Status, @Cliente, @CodParteContraria,@ParteContrariaPrincipal) SELECT SCOPE_IDENTITY()", doados.conn))
+                                    VALUES (@IdProc, @IdParte, @Status, @Cliente, @CodParteContraria,@ParteContrariaPrincipal) SELECT SCOPE_IDENTITY()", conexao.conn))
                 {
                     cmdTarefa.Parameters.Add(new SqlParameter("@IdProc", idProc));
                     cmdTarefa.Parameters.Add(new SqlParameter("@IdParte", idParte));
@@ -165,17 +164,17 @@ namespace ralsaRa.Model
                         }
                     }
 
-                    cmdTarefa.CommandTimeout = 420;
+                    cmdTarefa.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     ret = Convert.ToInt32(cmdTarefa.ExecuteScalar());
                 }
 
-                SqlConnection.ClearPool(doados.conn);
-                doados.conn.Close();
+                SqlConnection.ClearPool(conexao.conn);
+                conexao.conn.Close();
             }
 
             catch (Exception ex)
             {
-                doados.conn.Close();
+                conexao.conn.Close();
                 ret = -1;
             }
 
@@ -186,23 +185,23 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
-            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+            BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
                 funcoes fn = new funcoes();
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
                 }
                 catch
                 {
-                    SqlConnection.ClearPool(doados.conn);
-                    doados.conn.Close();
-                    doados.conn.Open();
+                    SqlConnection.ClearPool(conexao.conn);
+                    conexao.conn.Close();
+                    conexao.conn.Open();
                 }
 
                 using (SqlCommand cmdTarefa = new SqlCommand(@"INSERT INTO [dbo].[tbPartes] (NomeParte, Doc, TipoDev, DtNasc, Filiacao, Endereco, Num_Res, Compl_Res, Bairro, Cidade, UF, CEP, Email, Fone1, IdUserCadastra, DtCadastra, StatusRegistro, IdExterno)
-                                    VALUES (@NomeParte, @Doc, @TipoDev, @DtNasc, @Filiacao, @Endereco, @Num_Res, @Compl_Res, @Bairro, @Cidade, @UF, @CEP, @Email, @Fone1, @IdUserCadastra, @DtCadastra, @StatusRegistro, @IdExterno) SELECT SCOPE_IDENTITY()", doados.conn))
+                                    VALUES (@NomeParte, @Doc, @TipoDev, @DtNasc, @Filiacao, @Endereco, @Num_Res, @Compl_Res, @Bairro, @Cidade, @UF, @CEP, @Email, @Fone1, @IdUserCadastra, @DtCadastra, @StatusRegistro, @IdExterno) SELECT SCOPE_IDENTITY()", conexao.conn))
                 {
                     cmdTarefa.Parameters.Add(new SqlParameter("@NomeParte", novaParte.NomeParte.Trim()));
 
@@ -245,17 +244,17 @@ namespace ralsaRa.Model
                         }
                     }
 
-                    cmdTarefa.CommandTimeout = 420;
+                    cmdTarefa.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     ret = Convert.ToInt32(cmdTarefa.ExecuteScalar());
                 }
 
-                SqlConnection.ClearPool(doados.conn);
-                doados.conn.Close();
+                SqlConnection.ClearPool(conexao.conn);
+                conexao.conn.Close();
             }
 
             catch (Exception ex)
             {
-                doados.conn.Close();
+                conexao.conn.Close();
                 ret = -1;
             }
 
@@ -266,23 +265,22 @@ namespace ralsaRa.Model
         {
             int ret = 0;
 
-            BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+            BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                funcoes fn = new funcoes();
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
                 }
                 catch
                 {
-                    SqlConnection.ClearPool(doados.conn);
-                    doados.conn.Close();
-                    doados.conn.Open();
+                    SqlConnection.ClearPool(conexao.conn);
+                    conexao.conn.Close();
+                    conexao.conn.Open();
                 }
 
                 using (SqlCommand cmdTarefa = new SqlCommand(@"INSERT INTO [dbo].[tbParteContraria] (DescParteContraria, OAB, IdUserCadastra, DtCadastra)
-                                    VALUES (@DescParteContraria, @OAB, @IdUserCadastra, @DtCadastra) SELECT SCOPE_IDENTITY()", doados.conn))
+                                    VALUES (@DescParteContraria, @OAB, @IdUserCadastra, @DtCadastra) SELECT SCOPE_IDENTITY()", conexao.conn))
                 {
                     cmdTarefa.Parameters.Add(new SqlParameter("@DescParteContraria", nomeParteContraria.Trim()));
                     cmdTarefa.Parameters.Add(new SqlParameter("@OAB", oabParteContraria));
@@ -297,17 +295,17 @@ namespace ralsaRa.Model
                         }
                     }
 
-                    cmdTarefa.CommandTimeout = 420;
+                    cmdTarefa.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     ret = Convert.ToInt32(cmdTarefa.ExecuteScalar());
                 }
 
-                SqlConnection.ClearPool(doados.conn);
-                doados.conn.Close();
+                SqlConnection.ClearPool(conexao.conn);
+                conexao.conn.Close();
             }
 
             catch (Exception ex)
             {
-                doados.conn.Close();
+                conexao.conn.Close();
                 ret = -1;
             }
 
@@ -320,12 +318,12 @@ namespace ralsaRa.Model
 
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
                 funcoes fn = new funcoes();
 
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
 
                     var docFormatado = "";
 
@@ -337,7 +335,7 @@ namespace ralsaRa.Model
                         query.Append(" and (DOC = @docParte OR DOC = @docFormatado)");
                     }
 
-                    SqlCommand cmd = new SqlCommand(query.ToString(), doados.conn);
+                    SqlCommand cmd = new SqlCommand(query.ToString(), conexao.conn);
 
                     cmd.Parameters.Add(new SqlParameter("@nomeParte", nomeParte));
                     if (!string.IsNullOrEmpty(docParte))
@@ -349,20 +347,20 @@ namespace ralsaRa.Model
                         cmd.Parameters.Add(new SqlParameter("@docFormatado", docFormatado));
                     }
 
-                    var queryCmd = cmd.ExecuteReader();
+                    var reader = cmd.ExecuteReader();
 
-                    if (queryCmd.HasRows && queryCmd.Read())
+                    if (reader.HasRows && reader.Read())
                     {
-                        if (DBNull.Value != queryCmd["IdParte"]) { ret = Convert.ToInt32(queryCmd["IdParte"]); }
+                        if (DBNull.Value != reader["IdParte"]) { ret = Convert.ToInt32(reader["IdParte"]); }
                     }
 
-                    queryCmd.Close();
+                    reader.Close();
                     cmd.Dispose();
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
             }
             catch (Exception ex)
@@ -378,34 +376,32 @@ namespace ralsaRa.Model
 
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
-                funcoes fn = new funcoes();
-
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
 
                     StringBuilder query = new StringBuilder();
                     query.Append("select TOP 1 IdParte from tbPartes where IdParte = @IdParte");
 
-                    SqlCommand cmd = new SqlCommand(query.ToString(), doados.conn);
+                    SqlCommand cmd = new SqlCommand(query.ToString(), conexao.conn);
 
                     cmd.Parameters.Add(new SqlParameter("@IdParte", IdParte));
 
-                    var queryCmd = cmd.ExecuteReader();
+                    var reader = cmd.ExecuteReader();
 
-                    if (queryCmd.HasRows && queryCmd.Read())
+                    if (reader.HasRows && reader.Read())
                     {
-                        if (DBNull.Value != queryCmd["IdParte"]) { ret = Convert.ToInt32(queryCmd["IdParte"]); }
+                        if (DBNull.Value != reader["IdParte"]) { ret = Convert.ToInt32(reader["IdParte"]); }
                     }
 
-                    queryCmd.Close();
+                    reader.Close();
                     cmd.Dispose();
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
             }
             catch (Exception ex)
@@ -420,37 +416,35 @@ namespace ralsaRa.Model
 
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
-                funcoes fn = new funcoes();
-
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
 
                     StringBuilder query = new StringBuilder();
                     query.Append(@"select top 1 p.IdParte, p.NomeParte, p.Doc  from tbPartes p inner join tbpartesprocessos pp on p.idparte = pp.idparte
                                     where p.NomeParte COLLATE Latin1_General_CI_AI LIKE @nomeParte and pp.Cliente = 1");
 
-                    SqlCommand cmd = new SqlCommand(query.ToString(), doados.conn);
+                    SqlCommand cmd = new SqlCommand(query.ToString(), conexao.conn);
 
                     cmd.Parameters.Add(new SqlParameter("@nomeParte", nomeParte));
 
-                    var queryCmd = cmd.ExecuteReader();
+                    var reader = cmd.ExecuteReader();
 
-                    if (queryCmd.HasRows && queryCmd.Read())
+                    if (reader.HasRows && reader.Read())
                     {
-                        if (DBNull.Value != queryCmd["IdParte"]) { ret.CodParte = Convert.ToInt32(queryCmd["IdParte"]); }
-                        if (DBNull.Value != queryCmd["NomeParte"]) { ret.NomeParte = (string)queryCmd["NomeParte"]; }
-                        if (DBNull.Value != queryCmd["Doc"]) { ret.DocParte = (string)queryCmd["Doc"]; }
+                        if (DBNull.Value != reader["IdParte"]) { ret.CodParte = Convert.ToInt32(reader["IdParte"]); }
+                        if (DBNull.Value != reader["NomeParte"]) { ret.NomeParte = (string)reader["NomeParte"]; }
+                        if (DBNull.Value != reader["Doc"]) { ret.DocParte = (string)reader["Doc"]; }
                     }
 
-                    queryCmd.Close();
+                    reader.Close();
                     cmd.Dispose();
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
             }
             catch (Exception ex)
@@ -465,12 +459,12 @@ namespace ralsaRa.Model
 
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
                 funcoes fn = new funcoes();
 
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
 
                     var docFormatado = "";
 
@@ -482,7 +476,7 @@ namespace ralsaRa.Model
                         query.Append(" and (OAB = @docParte OR OAB = @docFormatado)");
                     }
 
-                    SqlCommand cmd = new SqlCommand(query.ToString(), doados.conn);
+                    SqlCommand cmd = new SqlCommand(query.ToString(), conexao.conn);
 
                     cmd.Parameters.Add(new SqlParameter("@nomeParte", nomeParte));
                     if (!string.IsNullOrEmpty(docParte))
@@ -494,20 +488,20 @@ namespace ralsaRa.Model
                         cmd.Parameters.Add(new SqlParameter("@docFormatado", docFormatado));
                     }
 
-                    var queryCmd = cmd.ExecuteReader();
+                    var reader = cmd.ExecuteReader();
 
-                    if (queryCmd.HasRows && queryCmd.Read())
+                    if (reader.HasRows && reader.Read())
                     {
-                        if (DBNull.Value != queryCmd["CodParteContraria"]) { ret = Convert.ToInt32(queryCmd["CodParteContraria"]); }
+                        if (DBNull.Value != reader["CodParteContraria"]) { ret = Convert.ToInt32(reader["CodParteContraria"]); }
                     }
 
-                    queryCmd.Close();
+                    reader.Close();
                     cmd.Dispose();
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
             }
             catch (Exception ex)
@@ -523,11 +517,11 @@ namespace ralsaRa.Model
 
             try
             {
-                BDConn doados = new BDConn(new BDConn().CriarConexaoEntity());
+                BDConn conexao = new BDConn(new BDConn().CriarConexaoEntity());
 
                 try
                 {
-                    doados.conn.Open();
+                    conexao.conn.Open();
 
                     StringBuilder query = new StringBuilder();
                     query.Append("select TOP 1 CodAdvogado from tbAdvogados where NomeAdvogado = @NomeAdvogado");
@@ -540,7 +534,7 @@ namespace ralsaRa.Model
                         query.Append(" and Seccional = @ufOABAdvogadoResponsavel");
                     }
 
-                    SqlCommand cmd = new SqlCommand(query.ToString(), doados.conn);
+                    SqlCommand cmd = new SqlCommand(query.ToString(), conexao.conn);
 
                     cmd.Parameters.Add(new SqlParameter("@NomeAdvogado", advogadoResponsavel));
                     if (!string.IsNullOrEmpty(oabAdvogadoResponsavel))
@@ -552,20 +546,20 @@ namespace ralsaRa.Model
                         cmd.Parameters.Add(new SqlParameter("@ufOABAdvogadoResponsavel", ufOABAdvogadoResponsavel));
                     }
 
-                    var queryCmd = cmd.ExecuteReader();
+                    var reader = cmd.ExecuteReader();
 
-                    if (queryCmd.HasRows && queryCmd.Read())
+                    if (reader.HasRows && reader.Read())
                     {
-                        if (DBNull.Value != queryCmd["CodAdvogado"]) { ret = Convert.ToInt32(queryCmd["CodAdvogado"]); }
+                        if (DBNull.Value != reader["CodAdvogado"]) { ret = Convert.ToInt32(reader["CodAdvogado"]); }
                     }
 
-                    queryCmd.Close();
+                    reader.Close();
                     cmd.Dispose();
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
                 catch (Exception ex)
                 {
-                    doados.conn.Close();
+                    conexao.conn.Close();
                 }
             }
             catch (Exception ex)
