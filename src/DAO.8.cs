@@ -189,9 +189,9 @@ namespace ralsaRa.Model
 
                                 var a = GerarUrlPorTempoDeterminado((String)sqldrselect["NomeArquivoBucketS3"], (String)sqldrselect["BucketName"], 30);
 
-                                var myUriC = BDConn.EnderecoServico;
+                                var enderecoServico = BDConn.EnderecoServico;
                                 string linkSP = "";
-                                if (!myUriC.OriginalString.Contains("homolog"))
+                                if (!enderecoServico.OriginalString.Contains("homolog"))
                                 {
                                     linkSP = "https://prod.docportal.example";
                                 }
