@@ -54,8 +54,8 @@ CREATE TABLE tbAdvogadoGrupo (
 );
 
 -- tbAdvogados  (also: tbadvogados, TbAdvogados)
--- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.5.cs
---    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs GetAdvogadoByNome; DAO.11.cs ObterTodosResponsaveis, GetAdvByLogin
+-- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.DiligenciasECustas.cs
+--    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs GetAdvogadoByNome; DAO.11.cs ObterTodosResponsaveis, GetAdvByLogin
 CREATE TABLE tbAdvogados (
     CodAdvogado  int,
     NomeAdvogado nvarchar(255),
@@ -119,7 +119,7 @@ CREATE TABLE TbAndamentoContrato (
 -- TbAndamProcessual  (also: tbAndamProcessual, [dbo].[TbAndamProcessual], dbo.TbAndamProcessual)
 -- used by: DAO.cs InsereAndamentosProcesso, VerificaAndamentoLancada, VerificaAndamentoLancadaNoProcessoByCodAndamentoAndIdproc,
 --    VerificarExistenciaAndamentoPasta, VerificarExistenciaAndamentoPastaPublicacao; DAO.Processo.cs GetListaAndamentosProcesso; DAO.Publicacoes.cs
---    VerificaAndamentoDataPublicacao; DAO.PrazosEAcoes.cs InsereAndamento, InvalidaAndamento; DAO.5.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.10.cs
+--    VerificaAndamentoDataPublicacao; DAO.PrazosEAcoes.cs InsereAndamento, InvalidaAndamento; DAO.DiligenciasECustas.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.10.cs
 --    CancelarLiberacaoAutomaticaAndamentoAtos
 CREATE TABLE TbAndamProcessual (
     ID                                              int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereAndamentosProcesso / InsereAndamento
@@ -162,7 +162,7 @@ CREATE TABLE TbAnexosSolicitaContratos (
 );
 
 -- TbArquivosProcesso
--- used by: DAO.cs AtualizaArquivo, GetDadosGeracaoAutomatica; DAO.6.cs mudarEnviarPortalParaSim; DAO.8.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia,
+-- used by: DAO.cs AtualizaArquivo, GetDadosGeracaoAutomatica; DAO.LogsESolicitacoes.cs mudarEnviarPortalParaSim; DAO.WebJur.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia,
 --    Get_NRDOCS_ByIdIdDiligencia
 CREATE TABLE TbArquivosProcesso (
     Id                           int IDENTITY(1,1) PRIMARY KEY,
@@ -187,7 +187,7 @@ CREATE TABLE TbArquivosProcesso (
 );
 
 -- tbCidades
--- used by: DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
+-- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
 CREATE TABLE tbCidades (
     IdCidade int
 );
@@ -200,7 +200,7 @@ CREATE TABLE tbclassificacao (
 );
 
 -- TbClientes  (also: tbClientes, tbclientes)
--- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE TbClientes (
     IdCliente                  int,
     Nome                       nvarchar(255),
@@ -212,7 +212,7 @@ CREATE TABLE TbClientes (
 );
 
 -- TbClientesNucleos
--- used by: DAO.6.cs ChecaClienteNucleo
+-- used by: DAO.LogsESolicitacoes.cs ChecaClienteNucleo
 CREATE TABLE TbClientesNucleos (
     Id        int,
     IdCliente int,
@@ -220,7 +220,7 @@ CREATE TABLE TbClientesNucleos (
 );
 
 -- TbCobrancasCobMais  (also: dbo.TbCobrancasCobMais)
--- used by: DAO.5.cs InsereInfosCobrancaCobMais
+-- used by: DAO.DiligenciasECustas.cs InsereInfosCobrancaCobMais
 CREATE TABLE TbCobrancasCobMais (
     Id            int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name: SCOPE_IDENTITY(), key column never named
     PastaContrato int,
@@ -243,7 +243,7 @@ CREATE TABLE TbCobrancasCobMais (
 );
 
 -- tbComarcas  (also: tbcomarcas, TbComarcas)
--- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso;
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso;
 --    DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbComarcas (
     IdComarca   int,
@@ -252,7 +252,7 @@ CREATE TABLE tbComarcas (
 );
 
 -- tbCorrespondentes  (also: tbcorrespondentes, TbCorrespondentes)
--- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur
 CREATE TABLE tbCorrespondentes (
     CodCorrespondente  smallint,                 -- Correspondentes.CodCorrespondente is short
     NomeCorrespondente nvarchar(255),
@@ -265,7 +265,7 @@ CREATE TABLE tbCorrespondentes (
 );
 
 -- TbCustasProcessuais  (also: tbCustasProcessuais, TbcustasProcessuais, [dbo].[TbCustasProcessuais])
--- used by: DAO.Processo.cs GetListaCustasProcesso; DAO.5.cs InsereCustaProcessualFaturamentoCobMais, InsereCustaProcessual; DAO.6.cs AprovarCusta; DAO.8.cs
+-- used by: DAO.Processo.cs GetListaCustasProcesso; DAO.DiligenciasECustas.cs InsereCustaProcessualFaturamentoCobMais, InsereCustaProcessual; DAO.LogsESolicitacoes.cs AprovarCusta; DAO.WebJur.cs
 --    GetCustasByIdDiligenciaByIdProc
 CREATE TABLE TbCustasProcessuais (
     ID                   int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereCustaProcessual*
@@ -312,7 +312,7 @@ CREATE TABLE TbCustasProcessuais (
 );
 
 -- TbDespesas  (also: tbDespesas, tbdespesas)
--- used by: DAO.cs GetCodCorrespondenteByProcesso; DAO.Processo.cs GetDadosDiligencia; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs
+-- used by: DAO.cs GetCodCorrespondenteByProcesso; DAO.Processo.cs GetDadosDiligencia; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs
 --    GetProcessosWebJur, GetDiligenciaByID, GetDiligenciaBiOS_PastaWebJur
 CREATE TABLE TbDespesas (
     IdDespesa         int,
@@ -325,15 +325,15 @@ CREATE TABLE TbDespesas (
 );
 
 -- tbDiarioPublicacaoNaoEnviaLia
--- used by: DAO.5.cs GetDiariosNaoEnviaLia
+-- used by: DAO.DiligenciasECustas.cs GetDiariosNaoEnviaLia
 CREATE TABLE tbDiarioPublicacaoNaoEnviaLia (
     Diario nvarchar(255),
     Status bit                       -- ambiguous: only = 1
 );
 
 -- tbDiligencias  (also: tbdiligencias, [dbo].[tbDiligencias])
--- used by: DAO.cs InsereDiligencia, ConcluiDiligencia, ReprovarDiligencia, VerificaDiligenciaLancada; DAO.5.cs GetNovaDiligenciaByID,
---    GetDiligenciaEditadaByID, GetCodPai; DAO.8.cs GetProcessosWebJur, GetDiligenciaByID, GetDiligenciaBiOS_PastaWebJur,
+-- used by: DAO.cs InsereDiligencia, ConcluiDiligencia, ReprovarDiligencia, VerificaDiligenciaLancada; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID,
+--    GetDiligenciaEditadaByID, GetCodPai; DAO.WebJur.cs GetProcessosWebJur, GetDiligenciaByID, GetDiligenciaBiOS_PastaWebJur,
 --    AtualizarStatusDiligenciaWebJur, AtualizarSolicitaDiligenciaWebJur
 CREATE TABLE tbDiligencias (
     Id                 int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereDiligencia
@@ -374,7 +374,7 @@ CREATE TABLE tbDiligencias (
 );
 
 -- tbDoctoDiligencia
--- used by: DAO.5.cs GetAllSelecionadasByIdDiligencia
+-- used by: DAO.DiligenciasECustas.cs GetAllSelecionadasByIdDiligencia
 CREATE TABLE tbDoctoDiligencia (
     ID                    int,
     IdDiligencia          int,
@@ -402,7 +402,7 @@ CREATE TABLE TbEncerramentos (
 );
 
 -- TbEnderecosCobrancasCobMais  (also: dbo.TbEnderecosCobrancasCobMais)
--- used by: DAO.5.cs InsereEnderecosCobrancasCobMais
+-- used by: DAO.DiligenciasECustas.cs InsereEnderecosCobrancasCobMais
 CREATE TABLE TbEnderecosCobrancasCobMais (
     Id                int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     NOME_DEV          nvarchar(255),
@@ -418,7 +418,7 @@ CREATE TABLE TbEnderecosCobrancasCobMais (
 );
 
 -- tbEstado
--- used by: DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso
+-- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso
 CREATE TABLE tbEstado (
     IdEstado    int,
     SiglaEstado nvarchar(2)
@@ -573,7 +573,7 @@ CREATE TABLE TbInfoComplementarDocumento (
 );
 
 -- TbInstancias
--- used by: DAO.8.cs GetProcessosWebJur
+-- used by: DAO.WebJur.cs GetProcessosWebJur
 CREATE TABLE TbInstancias (
     Id        int,
     Descricao nvarchar(255)
@@ -601,7 +601,7 @@ CREATE TABLE tbItemTipoPrazoPrincipal (
 );
 
 -- tbItensSolicitacoesCadastro
--- used by: DAO.6.cs GetNumeroSolicitacaoByNumeroDiverso, GetNumeroSolicitacaoByCNJ
+-- used by: DAO.LogsESolicitacoes.cs GetNumeroSolicitacaoByNumeroDiverso, GetNumeroSolicitacaoByCNJ
 CREATE TABLE tbItensSolicitacoesCadastro (
     CodSolicitacao int,
     NumeroDiverso  nvarchar(255),
@@ -609,7 +609,7 @@ CREATE TABLE tbItensSolicitacoesCadastro (
 );
 
 -- tbJurisdicao  (also: tbjurisdicao)
--- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
 CREATE TABLE tbJurisdicao (
     CodJurisdicao  int,
     DescJurisdicao nvarchar(255),
@@ -633,7 +633,7 @@ CREATE TABLE tbjustificativaprazoprocesso (
 );
 
 -- tbLocalAudiencia
--- used by: DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs GetIdLocalByNome
+-- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs GetIdLocalByNome
 CREATE TABLE tbLocalAudiencia (
     Id          int,                      -- must be the FIRST column: SELECT * read with Query<int?> in GetIdLocalByNome
     Descricao   nvarchar(255),
@@ -647,7 +647,7 @@ CREATE TABLE tbLocalAudiencia (
 );
 
 -- tbLogsCadastrosAPI  (also: dbo.tbLogsCadastrosAPI)
--- used by: DAO.6.cs InsereLogCadastrosAPI
+-- used by: DAO.LogsESolicitacoes.cs InsereLogCadastrosAPI
 CREATE TABLE tbLogsCadastrosAPI (
     Id             int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     Pasta          int,
@@ -660,7 +660,7 @@ CREATE TABLE tbLogsCadastrosAPI (
 );
 
 -- tbLogsDiligenciaDisponibilizadaWebJurAPI  (also: dbo.tbLogsDiligenciaDisponibilizadaWebJurAPI)
--- used by: DAO.6.cs InseretbLogsDiligenciaDisponibilizadaWebJurAPI
+-- used by: DAO.LogsESolicitacoes.cs InseretbLogsDiligenciaDisponibilizadaWebJurAPI
 CREATE TABLE tbLogsDiligenciaDisponibilizadaWebJurAPI (
     Id             int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     TipoTransacao  nvarchar(255),
@@ -672,7 +672,7 @@ CREATE TABLE tbLogsDiligenciaDisponibilizadaWebJurAPI (
 );
 
 -- tbLogsDiligenciaWebJurAPI  (also: dbo. tbLogsDiligenciaWebJurAPI)
--- used by: DAO.6.cs InseretbLogsDiligenciaWebJurAPI
+-- used by: DAO.LogsESolicitacoes.cs InseretbLogsDiligenciaWebJurAPI
 CREATE TABLE tbLogsDiligenciaWebJurAPI (
     Id             int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     Pasta          int,
@@ -686,7 +686,7 @@ CREATE TABLE tbLogsDiligenciaWebJurAPI (
 );
 
 -- tbLogsProcessosDiariosAPI  (also: dbo.tbLogsProcessosDiariosAPI)
--- used by: DAO.6.cs InseretbLogsProcessosDiariosAPI
+-- used by: DAO.LogsESolicitacoes.cs InseretbLogsProcessosDiariosAPI
 CREATE TABLE tbLogsProcessosDiariosAPI (
     Id             int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     TipoTransacao  nvarchar(255),
@@ -698,7 +698,7 @@ CREATE TABLE tbLogsProcessosDiariosAPI (
 );
 
 -- tbLogsProcessosDisponibilizadosAPI  (also: dbo.tbLogsProcessosDisponibilizadosAPI)
--- used by: DAO.6.cs InseretbLogsProcessosDisponibilizadosAPI
+-- used by: DAO.LogsESolicitacoes.cs InseretbLogsProcessosDisponibilizadosAPI
 CREATE TABLE tbLogsProcessosDisponibilizadosAPI (
     Id             int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     TipoTransacao  nvarchar(255),
@@ -724,7 +724,7 @@ CREATE TABLE tbMotivosRepDiligencia (
 );
 
 -- TbNaturezaJuridica
--- used by: DAO.6.cs GetIdNaturezaJuridicaByDesc; DAO.11.cs GetListaNaturezaJuridica, ConsideraDtRecesso, ChecaIdNaturezaJuridica
+-- used by: DAO.LogsESolicitacoes.cs GetIdNaturezaJuridicaByDesc; DAO.11.cs GetListaNaturezaJuridica, ConsideraDtRecesso, ChecaIdNaturezaJuridica
 CREATE TABLE TbNaturezaJuridica (
     Id                 int,
     Descricao          nvarchar(255),
@@ -733,7 +733,7 @@ CREATE TABLE TbNaturezaJuridica (
 );
 
 -- TbOcorrenciasCobrancasCobMais  (also: dbo.TbOcorrenciasCobrancasCobMais)
--- used by: DAO.5.cs InsereOcorrenciasCobrancasCobMais
+-- used by: DAO.DiligenciasECustas.cs InsereOcorrenciasCobrancasCobMais
 CREATE TABLE TbOcorrenciasCobrancasCobMais (
     Id                int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     Descr_OCO         nvarchar(255),
@@ -752,7 +752,7 @@ CREATE TABLE tbParametro (
 );
 
 -- tbParteContraria  (also: [dbo].[tbParteContraria])
--- used by: DAO.Processo.cs GetListaPartesProcesso; dao.7.cs InsereParteContraria, GetParteContrariaByNomeAndDoc
+-- used by: DAO.Processo.cs GetListaPartesProcesso; DAO.CadastroProcesso.cs InsereParteContraria, GetParteContrariaByNomeAndDoc
 CREATE TABLE tbParteContraria (
     CodParteContraria  int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereParteContraria
     DescParteContraria nvarchar(255),
@@ -762,8 +762,8 @@ CREATE TABLE tbParteContraria (
 );
 
 -- tbPartes  (also: tbpartes, TbPartes, [dbo].[tbPartes])
--- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs InsereParte,
---    GetParteByNomeAndDoc, GetParteByIdParte, GetParteClienteByNome; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs InsereParte,
+--    GetParteByNomeAndDoc, GetParteByIdParte, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbPartes (
     IdParte        int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereParte
     NomeParte      nvarchar(255),
@@ -787,8 +787,8 @@ CREATE TABLE tbPartes (
 );
 
 -- tbPartesProcessos  (also: tbpartesprocessos, TbPartesProcessos, [dbo].[tbPartesProcessos])
--- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; dao.7.cs
---    InserePartesProcesso, GetParteClienteByNome; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs
+--    InserePartesProcesso, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
 CREATE TABLE tbPartesProcessos (
     Id                      int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name: SCOPE_IDENTITY() in InserePartesProcesso, key column never named
     IdProc                  int,
@@ -812,7 +812,7 @@ CREATE TABLE tbPesoTipoPrazo (
 
 -- TbPrazos  (also: tbPrazos, dbo.TbPrazos)
 -- used by: DAO.cs ConcluiPrazo, AtualizaJustificativaPrazoByCodPrazo, VerificarExistenciaPrazoPeloIdExterno; DAO.Processo.cs GetListaPrazosProcesso; DAO.Publicacoes.cs
---    GetQtdPrazosProcessoPublicacao; DAO.PrazosEAcoes.cs ListaAdvogados, VerificarPrazoProcesso, InserePrazo; DAO.5.cs GetCodPai; DAO.8.cs GetProcessosWebJur;
+--    GetQtdPrazosProcessoPublicacao; DAO.PrazosEAcoes.cs ListaAdvogados, VerificarPrazoProcesso, InserePrazo; DAO.DiligenciasECustas.cs GetCodPai; DAO.WebJur.cs GetProcessosWebJur;
 --    DAO.11.cs ObterCodAdvPeloPrazo, InserirPrazo
 CREATE TABLE TbPrazos (
     ID                int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InserePrazo / InserirPrazo
@@ -854,8 +854,8 @@ CREATE TABLE TbPrazos (
 -- TbProcessos  (also: tbProcessos, tbprocessos, [dbo].[TbProcessos])
 -- used by: DAO.cs GetAlteracoesFases, GetNumeroDaPastaByProcesso, GetCodCorrespondenteByProcesso; DAO.Processo.cs GetProcesso, GetIdProcByCNJ,
 --    GetPastasByDocParte, GetListaPartesProcesso; DAO.Publicacoes.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, getIdentificaCodNucleoAdvP,
---    getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID, GetIdProcByPasta; dao.7.cs
---    InsereProcesso; DAO.8.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia, Get_NRDOCS_ByIdIdDiligencia, GetDiligenciaByID,
+--    getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID, GetIdProcByPasta; DAO.CadastroProcesso.cs
+--    InsereProcesso; DAO.WebJur.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia, Get_NRDOCS_ByIdIdDiligencia, GetDiligenciaByID,
 --    GetDiligenciaBiOS_PastaWebJur, AtualizarStatusDiligenciaWebJur; DAO.9.cs GetCodEstadoByProcesso; DAO.10.cs AtualizarCodMateria,
 --    ObterTodosOsProcessos, ObterPastaPeloNumProcesso, ObterTipoNucleoProcessoPelaPasta, ObterClienteProcessoByPasta, GetPublicacoesNaoDistribuidas
 CREATE TABLE TbProcessos (
@@ -1038,7 +1038,7 @@ CREATE TABLE TbResumosAndamentos (
 );
 
 -- TbSistemasTJ  (also: tbsistemastj)
--- used by: DAO.8.cs GetProcessosWebJur; DAO.10.cs GetListaSistemaTJ, GetSistemaTJByDesc, GetSistemaTJ
+-- used by: DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs GetListaSistemaTJ, GetSistemaTJByDesc, GetSistemaTJ
 CREATE TABLE TbSistemasTJ (
     Id                  int,
     UF                  nvarchar(2),              -- UPPER(TRIM(UF))
@@ -1105,7 +1105,7 @@ CREATE TABLE tbtipocontrato (
 );
 
 -- tbTipoDoctoDiligencia
--- used by: DAO.5.cs GetAllSelecionadasByIdDiligencia
+-- used by: DAO.DiligenciasECustas.cs GetAllSelecionadasByIdDiligencia
 CREATE TABLE tbTipoDoctoDiligencia (
     ID           int,
     Descricao    nvarchar(255),
@@ -1120,8 +1120,8 @@ CREATE TABLE tbTipoJustificativa (
 );
 
 -- tbTipoNucleo  (also: tbtiponucleo)
--- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs GetPublicacaoById, getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.5.cs
---    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.8.cs GetProcessosWebJur; DAO.10.cs ObterPastaPeloNumProcesso; DAO.11.cs ObterTodosResponsaveis
+-- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs GetPublicacaoById, getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.DiligenciasECustas.cs
+--    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterPastaPeloNumProcesso; DAO.11.cs ObterTodosResponsaveis
 CREATE TABLE tbTipoNucleo (
     Id                   int,
     DescNucleo           nvarchar(255),
@@ -1178,7 +1178,7 @@ CREATE TABLE tbTipoPrazoNucleosVinculados (
 );
 
 -- tbTipoProcesso
--- used by: DAO.Processo.cs GetProcesso; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID
 CREATE TABLE tbTipoProcesso (
     IdTipoProcesso int,
     TipoProcesso   nvarchar(255)
@@ -1209,7 +1209,7 @@ CREATE TABLE TbTipoSegmento (
 );
 
 -- TbTiposPeticao
--- used by: DAO.8.cs GetProcessosWebJur
+-- used by: DAO.WebJur.cs GetProcessosWebJur
 CREATE TABLE TbTiposPeticao (
     Id        int,
     Descricao nvarchar(255)
@@ -1242,7 +1242,7 @@ CREATE TABLE TbUnidadesDemandantes (
 );
 
 -- tbUsuarios  (also: TbUsuarios)
--- used by: DAO.cs GetCodUsuarioByLogin; DAO.5.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs ObterTodosResponsaveis; Repository.cs
+-- used by: DAO.cs GetCodUsuarioByLogin; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs ObterTodosResponsaveis; Repository.cs
 --    GetUserMigracao
 CREATE TABLE tbUsuarios (
     IdUsuario    int,
@@ -1261,7 +1261,7 @@ CREATE TABLE tbValorCorresp (
 );
 
 -- TbValorDiligCliente
--- used by: DAO.8.cs GetValorCobradoByIdDespesaAndIdCliente
+-- used by: DAO.WebJur.cs GetValorCobradoByIdDespesaAndIdCliente
 CREATE TABLE TbValorDiligCliente (
     IdDespesa    int,
     CodCliente   int,
