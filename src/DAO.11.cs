@@ -99,12 +99,12 @@ namespace ralsaRa.Model
                 (where.Count > 0 ? " WHERE " + string.Join(" AND ", where) : "")
                 +" ORDER BY 1";
 
-            var BDConn = new BDConn();
-            using (var conn = new SqlConnection(BDConn.conn.ConnectionString))
+            var conexao = new BDConn();
+            using (var conn = new SqlConnection(conexao.conn.ConnectionString))
             {
-                BDConn.Dispose();
+                conexao.Dispose();
 
-                return conn.Query<PublicacoesResponsaveis>(sql, (object)parameters).ToList();
+                return conn.Query<PublicacoesResponsaveis>(sql, parameters).ToList();
             }
 
             
@@ -117,10 +117,10 @@ namespace ralsaRa.Model
         /// <param name="horaDownload">Data da publicação passada no horaDownload</param>
         public Boolean AtualizaIdAdvogadoResponsavelEmLote(int topPublicacao, int idAdvogado, string origem, string horaDownload = "")
         {
-            var BDConn = new BDConn();
-            using (var conn = new SqlConnection(BDConn.conn.ConnectionString))
+            var conexao = new BDConn();
+            using (var conn = new SqlConnection(conexao.conn.ConnectionString))
             {
-                BDConn.Dispose();
+                conexao.Dispose();
 
                 List<String> where = new List<String>();
 
@@ -156,7 +156,7 @@ namespace ralsaRa.Model
                     topPublicacao,
                     (where.Count() > 0 ? " AND " + string.Join(" AND ", where) : ""));
 
-                return conn.Execute(query, (object)parameters) > 0;
+                return conn.Execute(query, parameters) > 0;
             }
 
         }
@@ -165,10 +165,10 @@ namespace ralsaRa.Model
         {
             try
             {
-                BDConn BDConn = new BDConn();
-                using (var conn = new SqlConnection(BDConn.conn.ConnectionString))
+                BDConn conexao = new BDConn();
+                using (var conn = new SqlConnection(conexao.conn.ConnectionString))
                 {
-                    BDConn.Dispose();
+                    conexao.Dispose();
 
                     string query = "UPDATE tbPublicacaoWS SET idAndamento = @idAndamento WHERE Id = @IdPublicacao ";
 
@@ -177,7 +177,7 @@ namespace ralsaRa.Model
                     parameters.Add("@IdPublicacao", IdPublicacao);
                     parameters.Add("@idAndamento", idAndamento);
 
-                    conn.Execute(query, (object) parameters);
+                    conn.Execute(query, parameters);
                     }
             }
             catch (Exception)
@@ -193,26 +193,26 @@ namespace ralsaRa.Model
         /// <param name="login">login do advogado</param>
         public int? GetAdvByLogin(string login)
         {
-            var BDConn = new BDConn();
-            using (var conn = new SqlConnection(BDConn.conn.ConnectionString))
+            var conexao = new BDConn();
+            using (var conn = new SqlConnection(conexao.conn.ConnectionString))
             {
                 var parameters = new DynamicParameters();
                 parameters.Add("@login", login);
 
-                return conn.QueryFirstOrDefault<int?>(" select CodAdvogado from TbAdvogados A where A.Status = 'Ativo' and A.UserAdv = @login", (object)parameters);
+                return conn.QueryFirstOrDefault<int?>(" select CodAdvogado from TbAdvogados A where A.Status = 'Ativo' and A.UserAdv = @login", parameters);
             }
 
         }
 
         public int ObterCodAdvPeloPrazo(int id)
         {
-            var BDConn = new BDConn();
-            using (var conn = new SqlConnection(BDConn.conn.ConnectionString))
+            var conexao = new BDConn();
+            using (var conn = new SqlConnection(conexao.conn.ConnectionString))
             {
                 var parameters = new DynamicParameters();
                 parameters.Add("@id", id);
 
-                return conn.QueryFirstOrDefault<int>(" select CodAdvogado from TbPrazos where id = @id", (object) parameters);
+                return conn.QueryFirstOrDefault<int>(" select CodAdvogado from TbPrazos where id = @id", parameters);
             }
 
         }
@@ -258,8 +258,8 @@ namespace ralsaRa.Model
 
         public List<ItemTipoPrazo> GetPrazosAuxiliaresByPrazo(int CodTipoPrazo)
         {
-            string wheres = "";
-            wheres = "Select Id, CodTipo, Dias, CodTipoPrazo, PeremptorioAuto, FlagTipoDispensa, Alerta, FlagGerarDtCadastro from tbItemTipoPrazo i " +
+            string query = "";
+            query = "Select Id, CodTipo, Dias, CodTipoPrazo, PeremptorioAuto, FlagTipoDispensa, Alerta, FlagGerarDtCadastro from tbItemTipoPrazo i " +
                                 $" inner join tbAcoes a on (i.CodTipo = a.CodAcoes) " +
                                 $" where codTipoPrazo = {CodTipoPrazo}" +
                                 $" order by Dias";
@@ -268,7 +268,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    return conn.Query<ItemTipoPrazo>(wheres).AsList();
+                    return conn.Query<ItemTipoPrazo>(query).AsList();
                 }
             }
             catch (Exception)
@@ -304,11 +304,11 @@ namespace ralsaRa.Model
 
         public bool ConsideraDtRecesso(int id)
         {
-            string where = "";
+            string query = "";
             var parameters = new DynamicParameters();
             parameters.Add("@Id", id);
 
-            where = @"SELECT
+            query = @"SELECT
                     n.ConsideraDtRecesso
                 FROM TbNaturezaJuridica n
                 WHERE Id = @Id";
@@ -317,7 +317,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    return conn.Query<bool>(where, parameters).AsList().FirstOrDefault();
+                    return conn.Query<bool>(query, parameters).AsList().FirstOrDefault();
                 }
             }
             catch (Exception)
@@ -328,17 +328,17 @@ namespace ralsaRa.Model
 
         public bool ChecaIdNaturezaJuridica(int? idNaturezaJuridica)
         {
-            string where = "";
+            string query = "";
             var parameters = new DynamicParameters();
             parameters.Add("@Id", idNaturezaJuridica);
              
-            where = "SELECT Id FROM TbNaturezaJuridica WHERE Id  = @Id AND Status = 1";
+            query = "SELECT Id FROM TbNaturezaJuridica WHERE Id  = @Id AND Status = 1";
 
             try
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    if(conn.Query<int>(where, parameters).AsList().FirstOrDefault() > 0)
+                    if(conn.Query<int>(query, parameters).AsList().FirstOrDefault() > 0)
                     {
                         return true;
                     }
@@ -356,8 +356,8 @@ namespace ralsaRa.Model
 
         public int GetPesoTipoPrazoByID(int id)
         {
-            string where = "";
-            where = $"SELECT  Peso" +
+            string query = "";
+            query = $"SELECT  Peso" +
                                 $" FROM tbPesoTipoPrazo " +
                                 $" where Id = {id}";
 
@@ -365,7 +365,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    return conn.Query<int>(where).AsList().FirstOrDefault();
+                    return conn.Query<int>(query).AsList().FirstOrDefault();
                 }
             }
             catch (Exception)
@@ -440,7 +440,7 @@ namespace ralsaRa.Model
                                 @CodGrupoPrincipal,
                                 @CodAdvogado,
                                 @IdProc,
-                                @IdExterno) SELECT SCOPE_IDENTITY()", (object)parameters));
+                                @IdExterno) SELECT SCOPE_IDENTITY()", parameters));
                 }
             }
             catch (Exception e)
@@ -463,7 +463,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    retorno = conn.Query<int?>(query, (object)parameters).AsList().FirstOrDefault();
+                    retorno = conn.Query<int?>(query, parameters).AsList().FirstOrDefault();
                 }
             }
             catch (Exception e)
@@ -484,7 +484,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    return conn.Query<int>(query, (object)parameters).AsList().FirstOrDefault();
+                    return conn.Query<int>(query, parameters).AsList().FirstOrDefault();
                 }
             }
             catch (Exception ex)
@@ -506,7 +506,7 @@ namespace ralsaRa.Model
             {
                 using (var conn = new SqlConnection(new BDConn().conn.ConnectionString))
                 {
-                    return conn.Query<int>(query, (object)parameters).AsList();
+                    return conn.Query<int>(query, parameters).AsList();
                 }
             }
             catch (Exception ex)
@@ -575,10 +575,10 @@ namespace ralsaRa.Model
             cm.CommandText = tx.ToString();
             cm.CommandTimeout = 0;
             System.Data.SqlClient.SqlDataReader dr = cm.ExecuteReader();
-            int DtRecesso = 0;
+            int prazoParaConclusao = 0;
             while (dr.Read())
             {
-                DtRecesso = Convert.ToInt32(dr["PrazoParaConclusao"]);
+                prazoParaConclusao = Convert.ToInt32(dr["PrazoParaConclusao"]);
             }
 
             dr.Close();
@@ -586,7 +586,7 @@ namespace ralsaRa.Model
             BD.conn.Close();
             cm.Dispose();
 
-            return DtRecesso;
+            return prazoParaConclusao;
         }
 
         public string toStringSQL(object objeto)
