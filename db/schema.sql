@@ -4,7 +4,7 @@
 
 -- TbAcoes  (also: tbAcoes, tbacoes, [dbo].[TbAcoes])
 -- used by: DAO.Publicacoes.cs GetTipoAcaoGeraPrazoPublicacao, IdentificaGrupo, GetEnviaPrazoAdvTipoNucleoByCodAcao; DAO.PrazosEAcoes.cs ListaAdvogados,
---    GetByCodTipoPublicacao, GetAcaoByID, GetAcaoByDescricao, ChecaReincidencia; DAO.10.cs GetAllByCodClienteAndPosicaoEscritorio; DAO.11.cs
+--    GetByCodTipoPublicacao, GetAcaoByID, GetAcaoByDescricao, ChecaReincidencia; DAO.SistemasTJEPublicacoesIncidentais.cs GetAllByCodClienteAndPosicaoEscritorio; DAO.ResponsaveisETiposPrazo.cs
 --    GetAllPermissaoPrazoProcesso, GetPrazosAuxiliaresByPrazo, GetDiasByIdAcao
 CREATE TABLE TbAcoes (
     CodAcoes                    int,
@@ -38,7 +38,7 @@ CREATE TABLE tbAcoesEtapaFluxoProcesso (
 );
 
 -- TbAcoesNaturezaJuridica
--- used by: DAO.11.cs GetAllPermissaoPrazoProcesso
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetAllPermissaoPrazoProcesso
 CREATE TABLE TbAcoesNaturezaJuridica (
     CodAcoes           int,
     IdNaturezaJuridica int
@@ -55,7 +55,7 @@ CREATE TABLE tbAdvogadoGrupo (
 
 -- tbAdvogados  (also: tbadvogados, TbAdvogados)
 -- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.DiligenciasECustas.cs
---    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs GetAdvogadoByNome; DAO.11.cs ObterTodosResponsaveis, GetAdvByLogin
+--    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs GetAdvogadoByNome; DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis, GetAdvByLogin
 CREATE TABLE tbAdvogados (
     CodAdvogado  int,
     NomeAdvogado nvarchar(255),
@@ -119,7 +119,7 @@ CREATE TABLE TbAndamentoContrato (
 -- TbAndamProcessual  (also: tbAndamProcessual, [dbo].[TbAndamProcessual], dbo.TbAndamProcessual)
 -- used by: DAO.cs InsereAndamentosProcesso, VerificaAndamentoLancada, VerificaAndamentoLancadaNoProcessoByCodAndamentoAndIdproc,
 --    VerificarExistenciaAndamentoPasta, VerificarExistenciaAndamentoPastaPublicacao; DAO.Processo.cs GetListaAndamentosProcesso; DAO.Publicacoes.cs
---    VerificaAndamentoDataPublicacao; DAO.PrazosEAcoes.cs InsereAndamento, InvalidaAndamento; DAO.DiligenciasECustas.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.10.cs
+--    VerificaAndamentoDataPublicacao; DAO.PrazosEAcoes.cs InsereAndamento, InvalidaAndamento; DAO.DiligenciasECustas.cs GetIdAndamentoByIdProcAndCodPublicacao; DAO.SistemasTJEPublicacoesIncidentais.cs
 --    CancelarLiberacaoAutomaticaAndamentoAtos
 CREATE TABLE TbAndamProcessual (
     ID                                              int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereAndamentosProcesso / InsereAndamento
@@ -200,7 +200,7 @@ CREATE TABLE tbclassificacao (
 );
 
 -- TbClientes  (also: tbClientes, tbclientes)
--- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.SistemasTJEPublicacoesIncidentais.cs ObterTodosOsProcessos
 CREATE TABLE TbClientes (
     IdCliente                  int,
     Nome                       nvarchar(255),
@@ -243,8 +243,8 @@ CREATE TABLE TbCobrancasCobMais (
 );
 
 -- tbComarcas  (also: tbcomarcas, TbComarcas)
--- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso;
---    DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.Processo.cs GetProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.InfoComplementar.cs GetCodEstadoByProcesso;
+--    DAO.SistemasTJEPublicacoesIncidentais.cs ObterTodosOsProcessos
 CREATE TABLE tbComarcas (
     IdComarca   int,
     NomeComarca nvarchar(255),
@@ -418,7 +418,7 @@ CREATE TABLE TbEnderecosCobrancasCobMais (
 );
 
 -- tbEstado
--- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.9.cs GetCodEstadoByProcesso
+-- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.InfoComplementar.cs GetCodEstadoByProcesso
 CREATE TABLE tbEstado (
     IdEstado    int,
     SiglaEstado nvarchar(2)
@@ -447,7 +447,7 @@ CREATE TABLE TbFasesProc (
 );
 
 -- TbFeriadoNacional
--- used by: DAO.11.cs GetAllFeriados
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetAllFeriados
 CREATE TABLE TbFeriadoNacional (
     Dia       int,                      -- ambiguous: FeriadoNacional class not in src
     Mes       int,                      -- ambiguous: FeriadoNacional class not in src
@@ -479,7 +479,7 @@ CREATE TABLE tbGrupoPrazo (
 );
 
 -- TbInfoComplementarCustas
--- used by: DAO.9.cs SalvarCustasTbInfoComplementarCustas
+-- used by: DAO.InfoComplementar.cs SalvarCustasTbInfoComplementarCustas
 -- note: every parameter is bound with .ToString() (DynamicParameters)
 CREATE TABLE TbInfoComplementarCustas (
     IdInfoComplementarCustas int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY(); name from model class TbInfoComplementarCustas
@@ -552,7 +552,7 @@ CREATE TABLE TbInfoComplementarCustas (
 );
 
 -- TbInfoComplementarDocumento
--- used by: DAO.9.cs SalvarDocumentoTbInfoComplementarDocumento
+-- used by: DAO.InfoComplementar.cs SalvarDocumentoTbInfoComplementarDocumento
 CREATE TABLE TbInfoComplementarDocumento (
     Id                       int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name
     IdInfoComplementarCustas int,
@@ -580,7 +580,7 @@ CREATE TABLE TbInstancias (
 );
 
 -- tbItemTipoPrazo
--- used by: DAO.11.cs GetPrazosAuxiliaresByPrazo
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetPrazosAuxiliaresByPrazo
 -- note: unqualified Alerta in GetPrazosAuxiliaresByPrazo is taken from TbAcoes; adding Alerta here would make it ambiguous
 CREATE TABLE tbItemTipoPrazo (
     Id                  int,
@@ -593,7 +593,7 @@ CREATE TABLE tbItemTipoPrazo (
 );
 
 -- tbItemTipoPrazoPrincipal
--- used by: DAO.11.cs GetPrazosByCodTipoPrazo
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetPrazosByCodTipoPrazo
 CREATE TABLE tbItemTipoPrazoPrincipal (
     Id           int,
     CodPrazoPai  int,
@@ -633,7 +633,7 @@ CREATE TABLE tbjustificativaprazoprocesso (
 );
 
 -- tbLocalAudiencia
--- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs GetIdLocalByNome
+-- used by: DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.ResponsaveisETiposPrazo.cs GetIdLocalByNome
 CREATE TABLE tbLocalAudiencia (
     Id          int,                      -- must be the FIRST column: SELECT * read with Query<int?> in GetIdLocalByNome
     Descricao   nvarchar(255),
@@ -724,7 +724,7 @@ CREATE TABLE tbMotivosRepDiligencia (
 );
 
 -- TbNaturezaJuridica
--- used by: DAO.LogsESolicitacoes.cs GetIdNaturezaJuridicaByDesc; DAO.11.cs GetListaNaturezaJuridica, ConsideraDtRecesso, ChecaIdNaturezaJuridica
+-- used by: DAO.LogsESolicitacoes.cs GetIdNaturezaJuridicaByDesc; DAO.ResponsaveisETiposPrazo.cs GetListaNaturezaJuridica, ConsideraDtRecesso, ChecaIdNaturezaJuridica
 CREATE TABLE TbNaturezaJuridica (
     Id                 int,
     Descricao          nvarchar(255),
@@ -745,7 +745,7 @@ CREATE TABLE TbOcorrenciasCobrancasCobMais (
 );
 
 -- tbParametro
--- used by: DAO.Processo.cs GetDadosDiligencia; DAO.10.cs GetParametroByDesc
+-- used by: DAO.Processo.cs GetDadosDiligencia; DAO.SistemasTJEPublicacoesIncidentais.cs GetParametroByDesc
 CREATE TABLE tbParametro (
     DescParametro  nvarchar(255),
     ValorParametro nvarchar(255)             -- read as string and via ExecuteScalar<int> (numeric text)
@@ -763,7 +763,7 @@ CREATE TABLE tbParteContraria (
 
 -- tbPartes  (also: tbpartes, TbPartes, [dbo].[tbPartes])
 -- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs InsereParte,
---    GetParteByNomeAndDoc, GetParteByIdParte, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+--    GetParteByNomeAndDoc, GetParteByIdParte, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.SistemasTJEPublicacoesIncidentais.cs ObterTodosOsProcessos
 CREATE TABLE tbPartes (
     IdParte        int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereParte
     NomeParte      nvarchar(255),
@@ -788,7 +788,7 @@ CREATE TABLE tbPartes (
 
 -- tbPartesProcessos  (also: tbpartesprocessos, TbPartesProcessos, [dbo].[tbPartesProcessos])
 -- used by: DAO.Processo.cs GetPastasByDocParte, GetListaPartesProcesso; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.CadastroProcesso.cs
---    InserePartesProcesso, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterTodosOsProcessos
+--    InserePartesProcesso, GetParteClienteByNome; DAO.WebJur.cs GetProcessosWebJur; DAO.SistemasTJEPublicacoesIncidentais.cs ObterTodosOsProcessos
 CREATE TABLE tbPartesProcessos (
     Id                      int IDENTITY(1,1) PRIMARY KEY, -- ASSUMED name: SCOPE_IDENTITY() in InserePartesProcesso, key column never named
     IdProc                  int,
@@ -804,7 +804,7 @@ CREATE TABLE tbPartesProcessos (
 );
 
 -- tbPesoTipoPrazo  (also: tbpesotipoprazo)
--- used by: DAO.Publicacoes.cs GetPesoTipoPrazo, IdentificaGrupo; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.11.cs GetPesoTipoPrazoByID
+-- used by: DAO.Publicacoes.cs GetPesoTipoPrazo, IdentificaGrupo; DAO.PrazosEAcoes.cs ListaAdvogados; DAO.ResponsaveisETiposPrazo.cs GetPesoTipoPrazoByID
 CREATE TABLE tbPesoTipoPrazo (
     Id   int,
     Peso int                       -- Convert.ToInt32 / Query<int>
@@ -813,7 +813,7 @@ CREATE TABLE tbPesoTipoPrazo (
 -- TbPrazos  (also: tbPrazos, dbo.TbPrazos)
 -- used by: DAO.cs ConcluiPrazo, AtualizaJustificativaPrazoByCodPrazo, VerificarExistenciaPrazoPeloIdExterno; DAO.Processo.cs GetListaPrazosProcesso; DAO.Publicacoes.cs
 --    GetQtdPrazosProcessoPublicacao; DAO.PrazosEAcoes.cs ListaAdvogados, VerificarPrazoProcesso, InserePrazo; DAO.DiligenciasECustas.cs GetCodPai; DAO.WebJur.cs GetProcessosWebJur;
---    DAO.11.cs ObterCodAdvPeloPrazo, InserirPrazo
+--    DAO.ResponsaveisETiposPrazo.cs ObterCodAdvPeloPrazo, InserirPrazo
 CREATE TABLE TbPrazos (
     ID                int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InserePrazo / InserirPrazo
     IdProc            int,
@@ -856,7 +856,7 @@ CREATE TABLE TbPrazos (
 --    GetPastasByDocParte, GetListaPartesProcesso; DAO.Publicacoes.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, getIdentificaCodNucleoAdvP,
 --    getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID, GetIdProcByPasta; DAO.CadastroProcesso.cs
 --    InsereProcesso; DAO.WebJur.cs GetProcessosWebJur, Get_LinkBy_IdIdDiligencia, Get_NRDOCS_ByIdIdDiligencia, GetDiligenciaByID,
---    GetDiligenciaBiOS_PastaWebJur, AtualizarStatusDiligenciaWebJur; DAO.9.cs GetCodEstadoByProcesso; DAO.10.cs AtualizarCodMateria,
+--    GetDiligenciaBiOS_PastaWebJur, AtualizarStatusDiligenciaWebJur; DAO.InfoComplementar.cs GetCodEstadoByProcesso; DAO.SistemasTJEPublicacoesIncidentais.cs AtualizarCodMateria,
 --    ObterTodosOsProcessos, ObterPastaPeloNumProcesso, ObterTipoNucleoProcessoPelaPasta, ObterClienteProcessoByPasta, GetPublicacoesNaoDistribuidas
 CREATE TABLE TbProcessos (
     IDProc              int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereProcesso
@@ -951,14 +951,14 @@ CREATE TRIGGER TbProcessos_Pasta ON TbProcessos AFTER INSERT AS
 GO
 
 -- TbProcessosVinculados
--- used by: DAO.10.cs ObterTodosOsProcessos
+-- used by: DAO.SistemasTJEPublicacoesIncidentais.cs ObterTodosOsProcessos
 CREATE TABLE TbProcessosVinculados (
     IDProcVinculado int,
     Processo        nvarchar(255)
 );
 
 -- TbPublicacaoResponsaveis
--- used by: DAO.11.cs ObterTodosResponsaveis
+-- used by: DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis
 CREATE TABLE TbPublicacaoResponsaveis (
     Id                      int,
     IdAdvogado              int,
@@ -976,8 +976,8 @@ CREATE TABLE TbPublicacaoResponsaveis (
 
 -- tbPublicacaoWS  (also: TbPublicacaoWs)
 -- used by: DAO.Publicacoes.cs GetPublicacoesByData, GetPublicacoesPendentes, GetPublicacaoById, VerificaClassificacaoPublicacao; DAO.PrazosEAcoes.cs
---    ClassificaPublicacaoByConteudoLIA; DAO.10.cs ObterPublicacaoIncidentalPeloCodIntegracao, InserePublicacaoIncidental, GetPublicacoesNaoDistribuidas;
---    DAO.11.cs ObterTodosResponsaveis, AtualizaIdAdvogadoResponsavelEmLote, AtualizaPublicacaoIdAndamento
+--    ClassificaPublicacaoByConteudoLIA; DAO.SistemasTJEPublicacoesIncidentais.cs ObterPublicacaoIncidentalPeloCodIntegracao, InserePublicacaoIncidental, GetPublicacoesNaoDistribuidas;
+--    DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis, AtualizaIdAdvogadoResponsavelEmLote, AtualizaPublicacaoIdAndamento
 CREATE TABLE tbPublicacaoWS (
     ID                    int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InserePublicacaoIncidental
     Data                  datetime,
@@ -1008,14 +1008,14 @@ CREATE TABLE tbPublicacaoWS (
 );
 
 -- TbPubResponsaveisClientes
--- used by: DAO.11.cs ObterTodosResponsaveis
+-- used by: DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis
 CREATE TABLE TbPubResponsaveisClientes (
     CodAdvogado int,
     IdCliente   int
 );
 
 -- TbPubResponsaveisNucleos
--- used by: DAO.11.cs ObterTodosResponsaveis
+-- used by: DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis
 CREATE TABLE TbPubResponsaveisNucleos (
     CodAdvogado  int,
     IdTipoNucleo int
@@ -1038,7 +1038,7 @@ CREATE TABLE TbResumosAndamentos (
 );
 
 -- TbSistemasTJ  (also: tbsistemastj)
--- used by: DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs GetListaSistemaTJ, GetSistemaTJByDesc, GetSistemaTJ
+-- used by: DAO.WebJur.cs GetProcessosWebJur; DAO.SistemasTJEPublicacoesIncidentais.cs GetListaSistemaTJ, GetSistemaTJByDesc, GetSistemaTJ
 CREATE TABLE TbSistemasTJ (
     Id                  int,
     UF                  nvarchar(2),              -- UPPER(TRIM(UF))
@@ -1091,7 +1091,7 @@ CREATE TABLE TbTipo_solicitacao (
 );
 
 -- tbTipoCitacao
--- used by: DAO.Processo.cs GetProcesso; DAO.11.cs GetIdCitacaoByCitacao
+-- used by: DAO.Processo.cs GetProcesso; DAO.ResponsaveisETiposPrazo.cs GetIdCitacaoByCitacao
 CREATE TABLE tbTipoCitacao (
     CodCitacao  int,
     DescCitacao nvarchar(255)
@@ -1121,7 +1121,7 @@ CREATE TABLE tbTipoJustificativa (
 
 -- tbTipoNucleo  (also: tbtiponucleo)
 -- used by: DAO.Processo.cs GetProcesso; DAO.Publicacoes.cs GetPublicacaoById, getIdentificaCodNucleoAdvP, getIdentificaCodNucleoAdv, getIdentificaTipoNucleo; DAO.DiligenciasECustas.cs
---    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.10.cs ObterPastaPeloNumProcesso; DAO.11.cs ObterTodosResponsaveis
+--    GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.WebJur.cs GetProcessosWebJur; DAO.SistemasTJEPublicacoesIncidentais.cs ObterPastaPeloNumProcesso; DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis
 CREATE TABLE tbTipoNucleo (
     Id                   int,
     DescNucleo           nvarchar(255),
@@ -1164,14 +1164,14 @@ CREATE TABLE tbTipoPrazoGrupoInativos (
 );
 
 -- tbTipoPrazoNucleos
--- used by: DAO.11.cs GetAllPermissaoPrazoProcesso
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetAllPermissaoPrazoProcesso
 CREATE TABLE tbTipoPrazoNucleos (
     IdTipoPrazo int,
     IdNucleo    int
 );
 
 -- tbTipoPrazoNucleosVinculados
--- used by: DAO.11.cs GetIdNucleoByCodAcao
+-- used by: DAO.ResponsaveisETiposPrazo.cs GetIdNucleoByCodAcao
 CREATE TABLE tbTipoPrazoNucleosVinculados (
     IdTipoPrazo int,
     IdNucleo    int                       -- Query<int>
@@ -1216,7 +1216,7 @@ CREATE TABLE TbTiposPeticao (
 );
 
 -- TbTiposPrazosCliente
--- used by: DAO.10.cs GetAllByCodClienteAndPosicaoEscritorio
+-- used by: DAO.SistemasTJEPublicacoesIncidentais.cs GetAllByCodClienteAndPosicaoEscritorio
 CREATE TABLE TbTiposPrazosCliente (
     Id                int,
     CodCliente        int,
@@ -1242,7 +1242,7 @@ CREATE TABLE TbUnidadesDemandantes (
 );
 
 -- tbUsuarios  (also: TbUsuarios)
--- used by: DAO.cs GetCodUsuarioByLogin; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.11.cs ObterTodosResponsaveis; Repository.cs
+-- used by: DAO.cs GetCodUsuarioByLogin; DAO.DiligenciasECustas.cs GetNovaDiligenciaByID, GetDiligenciaEditadaByID; DAO.ResponsaveisETiposPrazo.cs ObterTodosResponsaveis; Repository.cs
 --    GetUserMigracao
 CREATE TABLE tbUsuarios (
     IdUsuario    int,
