@@ -368,7 +368,7 @@ CREATE TABLE tbDiligencias (
     UserAlteraAnd      nvarchar(255),
     UserRespDiligencia nvarchar(255),            -- joined to tbUsuarios.Login
     IdItemAC           int,                      -- CAST(... AS VARCHAR(50)); = 0
-    VlrContratado      float,                    -- (Double) cast in DAO.8
+    VlrContratado      float,                    -- (Double) cast in DAO.WebJur.cs
     IdLocal            int,
     IdPrazos           int
 );
@@ -860,7 +860,7 @@ CREATE TABLE TbPrazos (
 --    ObterTodosOsProcessos, ObterPastaPeloNumProcesso, ObterTipoNucleoProcessoPelaPasta, ObterClienteProcessoByPasta, GetPublicacoesNaoDistribuidas
 CREATE TABLE TbProcessos (
     IDProc              int IDENTITY(1,1) PRIMARY KEY, -- SCOPE_IDENTITY() in InsereProcesso
-    Pasta               int,                      -- Convert.ToInt32(rdr["Pasta"]); compared to ints; also bound as string (AddWithValue) in DAO.8
+    Pasta               int,                      -- Convert.ToInt32(rdr["Pasta"]); compared to ints; also bound as string (AddWithValue) in DAO.WebJur.cs
     NumProcesso         nvarchar(255),
     NumProcessoNovo     nvarchar(255),
     NumProcessoCNJ      nvarchar(255),
@@ -945,7 +945,7 @@ CREATE TABLE TbProcessos (
 );
 GO
 -- a new case without a folder number takes its IDProc as its folder (InsereProcesso writes no Pasta; the lookups
--- by folder read Pasta, and DAO.10 / InserePublicacaoIncidental take the folder number as the IDProc)
+-- by folder read Pasta, and DAO.SistemasTJEPublicacoesIncidentais.cs / InserePublicacaoIncidental take the folder number as the IDProc)
 CREATE TRIGGER TbProcessos_Pasta ON TbProcessos AFTER INSERT AS
     UPDATE TbProcessos SET Pasta = IDProc WHERE Pasta IS NULL AND IDProc IN (SELECT IDProc FROM inserted);
 GO
