@@ -103,7 +103,6 @@ namespace ralsaRa.Model
             BDConn BD = new BDConn(new BDConn().CriarConexaoEntity());
             int retorno = 0;
 
-            string valorReal = Valor.ToString().Replace(",", ".");
             try
             {
                 BD.conn.Open();
@@ -117,8 +116,6 @@ namespace ralsaRa.Model
 
             try
             {
-                Utilidades util = new Utilidades();
-
                 using (SqlCommand cmd1 = new SqlCommand(
                     @"INSERT INTO TbSolicitacaoContrato
                                 (
@@ -162,7 +159,7 @@ namespace ralsaRa.Model
                                   @LinkInstrumento
                                 )", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@EstruturaOrgan", codEstruturaOrganizacional);
                     cmd1.Parameters.AddWithValue("@UnidDemandante", IdUnidadeDemandante);
                     cmd1.Parameters.AddWithValue("@TipoSolicitacao", IdTipoSolicitacao);
@@ -197,8 +194,6 @@ namespace ralsaRa.Model
             BDConn BD = new BDConn(new BDConn().CriarConexaoEntity());
             try
             {
-                Utilidades util = new Utilidades();
-
                 BD.conn.Open();
                 using (SqlCommand cmd1 = new SqlCommand(
                     @"INSERT INTO TbAndamentoContrato
@@ -207,7 +202,7 @@ namespace ralsaRa.Model
                                                    (@IdSolicitacao,@IdUsuario,@Data,@ResponsavelAnterior,@ResponsavelNovo,@IdStatusSolicitacaoAnterior,@IdStatusSolicitacaoNovo,@Observacao)
                                         SELECT SCOPE_IDENTITY() ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@IdSolicitacao", idSolicitacao);
                     cmd1.Parameters.AddWithValue("@IdUsuario", idUsuario);
                     cmd1.Parameters.AddWithValue("@Data", (object)data ?? DBNull.Value);
@@ -216,8 +211,6 @@ namespace ralsaRa.Model
                     cmd1.Parameters.AddWithValue("@IdStatusSolicitacaoAnterior", (object)idStatusSolicitacaoAnterior ?? DBNull.Value);
                     cmd1.Parameters.AddWithValue("@IdStatusSolicitacaoNovo", (object)idStatusSolicitacaoNovo ?? DBNull.Value);
                     cmd1.Parameters.AddWithValue("@Observacao", (object)observacao ?? DBNull.Value);
-
-                    string sql = cmd1.CommandText;
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -252,10 +245,8 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT CodEstruturaOrganizacional FROM tbEstruturaOrganizacional WHERE Status = 1 AND Descricao = @Descricao ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@Descricao", EstruturaOrganizacional ?? string.Empty);
-
-                    string sql = cmd1.CommandText;
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -319,7 +310,7 @@ namespace ralsaRa.Model
             return retorno;
         }
 
-        public int GetUnidadeDemandanteByCodSAP(string codSapUnidadeDemandantedSap)
+        public int GetUnidadeDemandanteByCodSAP(string codSapUnidadeDemandante)
         {
             BDConn BD = new BDConn(new BDConn().CriarConexaoEntity());
             int retorno = 0;
@@ -338,10 +329,8 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT Id FROM TbUnidadesDemandantes WHERE CodSapUnidadeDemandante = @CodSap ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-                    cmd1.Parameters.AddWithValue("@CodSap", string.IsNullOrWhiteSpace(codSapUnidadeDemandantedSap) ? (object)DBNull.Value : codSapUnidadeDemandantedSap);
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
+                    cmd1.Parameters.AddWithValue("@CodSap", string.IsNullOrWhiteSpace(codSapUnidadeDemandante) ? (object)DBNull.Value : codSapUnidadeDemandante);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -376,10 +365,8 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT Id FROM TbTipo_solicitacao WHERE Status = 1 AND Descricao = @Descricao ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@Descricao", TipoSolicitacao ?? string.Empty);
-
-                    string sql = cmd1.CommandText;
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -414,9 +401,7 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT IdUsuario FROM TbUsuarios WHERE LOGIN = 'MIGRACAO.SAP' ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -451,9 +436,7 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT top 1 Id_Solicitacao FROM TbSolicitacaoContrato ORDER BY Id_Solicitacao DESC ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -494,11 +477,9 @@ namespace ralsaRa.Model
                                 WHERE 
                                 	ID_SOLICITACAO = " + instrumento.IdSolicitacao, BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@FormularioProposta", (object)instrumento.FormularioProposta ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@LinkInstrumento", (object)instrumento.LinkInstrumento ?? string.Empty);
-                    string sql = cmd1.CommandText;
-
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
             }
@@ -541,12 +522,10 @@ namespace ralsaRa.Model
                                   @LinkInstrumento
                                     )", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@FormularioProposta", (object)instrumento.FormularioProposta ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@NContratoSAP", (object)instrumento.NContratoSAP ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@LinkInstrumento", (object)instrumento.LinkInstrumento ?? string.Empty);
-                    string sql = cmd1.CommandText;
-
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
             }
@@ -586,12 +565,10 @@ namespace ralsaRa.Model
                                 WHERE 
                                 	NumContratoSAP  = @NContratoSAP", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@FormularioProposta", (object)instrumento.FormularioProposta ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@LinkInstrumento", (object)instrumento.LinkInstrumento ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@NContratoSAP", (object)instrumento.NContratoSAP ?? DBNull.Value);
-
-                    string sql = cmd1.CommandText;
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -635,12 +612,10 @@ namespace ralsaRa.Model
                                 	@NContratoSAP
                                     )", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@FormularioProposta", (object)instrumento.FormularioProposta ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@LinkInstrumento", (object)instrumento.LinkInstrumento ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@NContratoSAP", (object)instrumento.NContratoSAP ?? DBNull.Value);
-                    string sql = cmd1.CommandText;
-
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
             }
@@ -674,10 +649,8 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT  Id_Solicitacao FROM TbSolicitacaoContrato where NumContratoSAP = @NumContrato ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@NumContrato", NumContrato ?? string.Empty);
-
-                    string sql = cmd1.CommandText;
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -712,9 +685,7 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT  Id_Solicitacao FROM TbSolicitacaoContrato where Id_Solicitacao = " + IdSolicitacao + " ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -761,11 +732,9 @@ namespace ralsaRa.Model
                                   1
                                 )", unidade.IdDaEstruturaOrganizacional), BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@Sigla", (object)unidade.Sigla ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@SiglaCompleta", (object)unidade.SiglaCompleta ?? string.Empty);
-                    string sql = cmd1.CommandText;
-
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
             }
@@ -799,9 +768,7 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand(string.Format("SELECT Id FROM TbUnidadesDemandantes WHERE Id = {0} ", (object)IdUnidadeDemandante), BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
@@ -845,11 +812,9 @@ namespace ralsaRa.Model
                                 WHERE
                                 Id = {1}", unidade.IdDaEstruturaOrganizacional, IdUnidadeDemandante), BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
                     cmd1.Parameters.AddWithValue("@Sigla", (object)unidade.Sigla ?? string.Empty);
                     cmd1.Parameters.AddWithValue("@SiglaCompleta", (object)unidade.SiglaCompleta ?? string.Empty);
-                    string sql = cmd1.CommandText;
-
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
             }
@@ -883,9 +848,7 @@ namespace ralsaRa.Model
             {
                 using (SqlCommand cmd1 = new SqlCommand("SELECT top 1 Id FROM tbUnidadesDemandantes ORDER BY Id DESC ", BD.conn))
                 {
-                    cmd1.CommandTimeout = 420;
-
-                    string sql = cmd1.CommandText;
+                    cmd1.CommandTimeout = Convert.ToInt32(TimeoutSQL.t7);
 
                     retorno = Convert.ToInt32(cmd1.ExecuteScalar());
                 }
