@@ -16,24 +16,24 @@ namespace ralsaRa.Model
         /// </summary>
         public static string GenerateJwtToken(int idUsuario)
         {
-            // Definir como a assinatura ser谩 feita (HS256)
+            // Definir como a assinatura será feita (HS256)
             var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(SecretKey));
             var creds = new SigningCredentials(key, SecurityAlgorithms.HmacSha256);
 
             // Definir as claims padronizadas com prefixo
             var claims = new[]
             {
-                new Claim("idUsuario", idUsuario.ToString()),                                      // ID do usu谩rio
-                new Claim("jti", Guid.NewGuid().ToString()),                                        // Identificador 煤nico do token
-                new Claim("iat", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), ClaimValueTypes.Integer64) // Timestamp de emiss茫o
+                new Claim("idUsuario", idUsuario.ToString()),                                      // ID do usuário
+                new Claim("jti", Guid.NewGuid().ToString()),                                        // Identificador único do token
+                new Claim("iat", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), ClaimValueTypes.Integer64) // Timestamp de emissão
             };
 
             // Criar o token
             var token = new JwtSecurityToken(
-                issuer: null,              // N茫o define issuer
-                audience: null,            // N茫o define audience
+                issuer: null,              // Não define issuer
+                audience: null,            // Não define audience
                 claims: claims,            // Claims com prefixo (nunca 'sub')
-                expires: DateTime.UtcNow.AddHours(1),  // Expira茫o em 1 hora
+                expires: DateTime.UtcNow.AddHours(1),  // Expiração em 1 hora
                 signingCredentials: creds  // Assinatura com HS256
             );
 
@@ -48,28 +48,28 @@ namespace ralsaRa.Model
         {
             try
             {
-                // Recriar a chave usando os mesmos bytes da gera莽茫o
+                // Recriar a chave usando os mesmos bytes da geração
                 var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(SecretKey));
                 var tokenHandler = new JwtSecurityTokenHandler();
 
-                // Definir par芒metros de valida莽茫o CORRETAMENTE
+                // Definir parâmetros de validação CORRETAMENTE
                 var validationParameters = new TokenValidationParameters
                 {
-                    ValidateIssuer = false,           // N茫o valida issuer (nossos tokens n茫o t锚m)
-                    ValidateAudience = false,         // N茫o valida audience (nossos tokens n茫o t锚m)
+                    ValidateIssuer = false,           // Não valida issuer (nossos tokens não têm)
+                    ValidateAudience = false,         // Não valida audience (nossos tokens não têm)
                     IssuerSigningKey = key,           // Chave para verificar a assinatura
                     RequireSignedTokens = true,       // Exige que token seja assinado
-                    ValidateLifetime = true           // Valida expira莽茫o do token
+                    ValidateLifetime = true           // Valida expiração do token
                 };
 
-                // Validar o token (fun莽茫o espera: token, validationParameters, out validatedToken)
+                // Validar o token (função espera: token, validationParameters, out validatedToken)
                 tokenHandler.ValidateToken(token, validationParameters, out var validatedToken);
 
-                return true;  // Token 茅 v谩lido e assinado
+                return true;  // Token é válido e assinado
             }
             catch (Exception)
             {
-                return false;  // Token inv谩lido, expirado ou com assinatura errada
+                return false;  // Token inválido, expirado ou com assinatura errada
             }
         }
 
@@ -80,7 +80,7 @@ namespace ralsaRa.Model
         {
             var keyBytes = new byte[32]; // 256 bits
 
-            // Gerar bytes aleat贸rios para a chave
+            // Gerar bytes aleatórios para a chave
             using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
             {
                 rng.GetBytes(keyBytes);
