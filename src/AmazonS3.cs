@@ -223,8 +223,8 @@ namespace ralsaRa.Model
                     BucketName = BucketName,
                     Key = NomeArquivo
                 };
-                using (var guery = client.GetObject(request))
-                using (Stream stream = guery.ResponseStream)
+                using (var resposta = client.GetObject(request))
+                using (Stream stream = resposta.ResponseStream)
                 {
                     MemoryStream copia = new MemoryStream();
                     stream.CopyTo(copia);
@@ -289,7 +289,7 @@ namespace ralsaRa.Model
             {
                 var client = new AmazonS3Client(new BasicAWSCredentials(this.AccessKeyID, this.SecretAccessKey), this.GetRegion());
 
-                GetPreSignedUrlRequest request1 = new GetPreSignedUrlRequest
+                GetPreSignedUrlRequest request = new GetPreSignedUrlRequest
                 {
                     BucketName = BucketName,
                     Key = NomeArquivo,
@@ -298,7 +298,7 @@ namespace ralsaRa.Model
 
                 fileUrl.DateExpiration = DateTime.Now.AddDays(2).ToString();
 
-                fileUrl.URL = client.GetPreSignedURL(request1);
+                fileUrl.URL = client.GetPreSignedURL(request);
 
                 fileUrl.URL = fileUrl.URL.Replace("&amp;", "&");
 

@@ -63,14 +63,14 @@ namespace ralsaRa.Model
 
         public BDConn(string stringConexao)
         {
-            List<string> lstsomeElements = stringConexao.Split(';').ToList();
+            List<string> elementosConexao = stringConexao.Split(';').ToList();
 
-            metadata = lstsomeElements[0].Split('=').ToList().LastOrDefault();
-            provider = lstsomeElements[1].Split('=').ToList().LastOrDefault();
-            server = lstsomeElements[2].Split('=').ToList().LastOrDefault();
-            database = lstsomeElements[3].Split('=').ToList().LastOrDefault();
-            user = lstsomeElements[5].Split('=').ToList().LastOrDefault();
-            pass = lstsomeElements[6].Split('=').ToList().LastOrDefault();
+            metadata = elementosConexao[0].Split('=').ToList().LastOrDefault();
+            provider = elementosConexao[1].Split('=').ToList().LastOrDefault();
+            server = elementosConexao[2].Split('=').ToList().LastOrDefault();
+            database = elementosConexao[3].Split('=').ToList().LastOrDefault();
+            user = elementosConexao[5].Split('=').ToList().LastOrDefault();
+            pass = elementosConexao[6].Split('=').ToList().LastOrDefault();
 
             conn = new SqlConnection();
             conn.ConnectionString = "Password=" + pass + ";Persist Security Info=True;User ID=" + user + ";Initial Catalog=" + database + ";Data Source=" + server;

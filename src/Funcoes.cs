@@ -131,7 +131,7 @@ namespace ralsaRa.Model
         public FileInfo recuperarFileInfoPublicacoes(string nome)
         {
             string caminhoArquivoAuxiliar = "/Publicacoes/";
-            return new FileInfo(System.Web.HttpContext.Current.Server.MapPath(caminhoArquivoAuxiliar).ToString() + nome);
+            return new FileInfo(System.Web.HttpContext.Current.Server.MapPath(caminhoArquivoAuxiliar) + nome);
         }
 
         public string NomeArquivoSemSpecialCharacters(string str)
@@ -139,7 +139,7 @@ namespace ralsaRa.Model
             string retorno = "";
             try
             {
-                retorno = retorno = RemoveSpecialCharactersExtension(str.Substring(0, str.LastIndexOf("."))) + "." + RemoveSpecialCharactersExtension(str.Substring(str.LastIndexOf(".")));
+                retorno = RemoveSpecialCharactersExtension(str.Substring(0, str.LastIndexOf("."))) + "." + RemoveSpecialCharactersExtension(str.Substring(str.LastIndexOf(".")));
             }
             catch
             {

@@ -1,6 +1,6 @@
 namespace ralsaRa.Model
 {
-    #region EnumHondling
+    #region EnumHandling
     //timeout parametrizado de consultas no banco
     public enum TimeoutSQL
     {
